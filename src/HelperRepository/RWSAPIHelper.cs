@@ -1,0 +1,321 @@
+using EPiServer.Logging;
+using Newtonsoft.Json;
+using RestSharp;
+using DALDAVEL.API.Models;
+using DALDAVEL.Models;
+using DALDAVEL.DALDAVELContext;
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Threading.Tasks;
+using System.Web.Http;
+
+namespace DALDAVEL.HelperRepository
+{
+    /// <summary>
+    /// Wraps calls to the translation service; each call first requests a fresh bearer token.
+    /// </summary>
+    public class RWSAPIHelper
+    {
+        private static readonly ILogger _logger = LogManager.GetLogger();
+        /// <summary>
+        /// Shared by all instances; filled on first GET or mark-complete call and kept until the
+        /// process restarts.
+        /// </summary>
+        static string baseURL = string.Empty;
+        private static readonly DALDAVELRepository db = new DALDAVELRepository(new DALDAVEL_DbContext());
+
+        /// <summary>
+        /// Returns the body on success; on an HTTP error returns the body too and copies it to
+        /// ErrorMsg; null if the request throws.
+        /// </summary>
+        public string GetCallService(string url, out string ErrorMsg)
+        {
+            ErrorMsg = string.Empty;
+            string result = null;
+            try
+            {
+                // Loads the base URL only while it is still empty; a later change to the stored
+                // URL is not picked up.
+                if (string.IsNullOrEmpty(baseURL))
+                {
+                    var configuration = db.GetConfigurations();
+                    if (configuration != null && configuration.Count() != 0)
+                    {
+                        baseURL = configuration[0].BaseUrl;
+                    }
+                }
+                // A URL that contains "https" is used whole; any other value is taken as a path
+                // under the base URL.
+                url = url.Contains("https") ? url : $"{baseURL}{url}";
+                try
+                {
+                    using (HttpClient httpClient = new HttpClient())
+                    {
+                        // A failed token request leaves the error description here as the bearer
+                        // value, so the call then fails at the service.
+                        httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", GetAuthorizeToken().Message);
+                        var response = httpClient.GetAsync(url).GetAwaiter().GetResult();
+                        result = response.Content.ReadAsStringAsync().Result;
+                        if (response.IsSuccessStatusCode)
+                        {
+                            return result;
+                        }
+                        else
+                        {
+                            ErrorMsg = response.Content.ReadAsStringAsync().Result;
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error("DALDAVELTranslator :  " + ex.Message);
+                }
+            }
+
+            catch (Exception ex)
+            {
+                _logger.Error("DALDAVELTranslator :  " + ex.Message);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Posts JSON to a path under the base URL and returns the response body, or an empty
+        /// string if it throws.
+        /// </summary>
+        public string PostCallService(string url, string content)
+        {
+            HttpResponseMessage contentResposeMsg = new HttpResponseMessage();
+            string responseValue = string.Empty;
+            try
+            {
+                using (HttpClient httpClient = new HttpClient())
+                {
+                    // Relies on baseURL already set by an earlier GET or mark-complete call; if
+                    // empty, the path alone is used.
+                    url = baseURL + url;
+                    httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", GetAuthorizeToken().Message);
+                    var stringContent = new StringContent(content, Encoding.UTF8, "application/json");
+                    var response = httpClient.PostAsync(url, stringContent);
+                    response.Wait();
+                    responseValue = response.Result.Content.ReadAsStringAsync().Result;
+                    contentResposeMsg = response.Result;
+                    if (!contentResposeMsg.IsSuccessStatusCode)
+                        _logger.Error("DALDAVELTranslatorFailed to retrieve the API response");
+                }
+
+
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("DALDAVELTranslator :  " + ex.Message);
+                return responseValue;
+            }
+            return responseValue;
+        }
+        /// <summary>
+        /// Uploads one file as XML multipart; on success returns the body, otherwise the error
+        /// text, from either the service or the exception.
+        /// </summary>
+        public string PostXMLCallService(string url, [FromBody] FileUpload file, out string ErrorMsg)
+        {
+            ErrorMsg = string.Empty;
+            try
+            {
+                var nclient = new RestClient(baseURL + url);
+                // -1 turns off RestSharp's timeout, so a slow upload waits.
+                nclient.Timeout = -1;
+                var nRequest = new RestRequest(Method.POST);
+                nRequest.AddHeader("Authorization", "bearer " + GetAuthorizeToken().Message);
+                nRequest.AddParameter("fileName", file.fileName);
+                nRequest.AddParameter("mimeType", "application/xml");
+                nRequest.AddFile("file", file.file);
+                IRestResponse response = nclient.Execute(nRequest);
+
+                // Only 201 Created counts as success; a 200 is treated as an error.
+                if (response.StatusCode == HttpStatusCode.Created)
+                {
+                    return response.Content;
+                }
+                else
+                {
+                    _logger.Error("Something went wrong!!   :  " + response.Content);
+                    ErrorMsg = response.Content;
+                    return ErrorMsg;
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("DALDAVELTranslator :  " + ex.Message);
+                return ex.Message;
+            }
+        }
+        /// <summary>
+        /// Returns the raw response; an empty HttpResponseMessage, whose status is OK, when the
+        /// call throws.
+        /// </summary>
+        public HttpResponseMessage PutCallService(string url, string content)
+        {
+            url = $"{baseURL}{url}";
+            var contentResposeMsg = new HttpResponseMessage();
+
+            try
+            {
+                {
+                    using (HttpClient httpClient = new HttpClient())
+                    {
+                        httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", GetAuthorizeToken().Message);
+                        var stringContent = new StringContent(content, Encoding.UTF8, "application/json");
+                        Task<HttpResponseMessage> task = httpClient.PutAsync(url, stringContent);
+                        task.Wait();
+
+                        if (task != null)
+                        {
+                            contentResposeMsg = task.Result;
+                        }
+                        if (!contentResposeMsg.IsSuccessStatusCode)
+                            _logger.Error("DALDAVELTranslatorFailed to retrieve the API response" + contentResposeMsg.Content?.ToString());
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("DALDAVELTranslator Error message :  " + ex.Message);
+            }
+            return contentResposeMsg;
+        }
+        /// <summary>
+        /// Returns "True" or "False" as text from the status; null if the request throws.
+        /// </summary>
+        public string DeleteCallService(string url)
+        {
+            url = $"{baseURL}{url}";
+            string output = null;
+            try
+            {
+                using (HttpClient httpClient = new HttpClient())
+                {
+                    httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", GetAuthorizeToken().Message);
+                    var response = httpClient.DeleteAsync(new Uri(url)).Result;
+                    output = response.IsSuccessStatusCode.ToString();
+                    if (!response.IsSuccessStatusCode)
+                        _logger.Error("DALDAVELTranslatorFailed to retrieve the API response" + response.Content?.ToString());
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("DALDAVELTranslator :  " + ex.Message);
+            }
+            return output;
+        }
+
+        /// <summary>
+        /// Password-grant token request built from the first stored configuration row.
+        /// </summary>
+        public DALDAVELStatusMessage GetAuthorizeToken()
+        {
+            DALDAVELStatusMessage daldaVelStatus = new DALDAVELStatusMessage();
+            try
+            {
+                DALDAVEL_DbContext dbContext = new DALDAVEL_DbContext();
+                // Uses a new context rather than the shared one, so it reads the current stored
+                // settings.
+                var dbconfigs = dbContext.Configurations.FirstOrDefault();
+                if (dbconfigs != null)
+                {
+                    // The leading space is part of the URL string passed to RestClient.
+                    var client = new RestClient(" " + dbconfigs.BaseUrl + "/auth/token");
+                    client.Timeout = -1;
+                    var request = new RestRequest(Method.POST);
+                    AddHeader(dbconfigs, request);
+                    IRestResponse response = client.Execute(request);
+                    if (response.StatusCode == HttpStatusCode.OK)
+                    {
+                        return daldaVelStatus = new DALDAVELStatusMessage
+                        {
+                            Message = JsonConvert.DeserializeObject<GetTokenResponse>(response.Content).access_token,
+                            Status = true
+                        };
+                    }
+                    else
+                    {
+                        // A non-OK reply is read as an error body; a body of another shape throws
+                        // and ends in the catch.
+                        return daldaVelStatus = new DALDAVELStatusMessage
+                        {
+                            Message = JsonConvert.DeserializeObject<StatusMessage>(response.Content).error_description,
+                            Status = false
+                        };
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("DALDAVELTranslator:Error message :  " + ex.Message);
+            }
+            // Reached with no configuration row or after an exception: Status false and Message
+            // null.
+            return daldaVelStatus;
+        }
+
+        private void AddHeader(Entity.DALDAVELConfigurations dbconfigs, RestRequest request)
+        {
+            request.AddHeader("Content-Type", "application/x-www-form-urlencoded");
+            request.AddParameter("grant_type", "password");
+            request.AddParameter("client_id", dbconfigs.ClientID);
+            request.AddParameter("client_secret", dbconfigs.ClientSecret);
+            request.AddParameter("username", dbconfigs.UserName);
+            request.AddParameter("password", dbconfigs.Password);
+        }
+
+        /// <summary>
+        /// async void: callers cannot await it or see its failures; exceptions are only logged
+        /// here.
+        /// </summary>
+        public async void UpdateStatusMarkAsCompleteCallService(string url, string projectId)
+        {
+            HttpResponseMessage contentResposeMsg = new HttpResponseMessage();
+            string resMessage = string.Empty;
+            try
+            {
+                if (string.IsNullOrEmpty(baseURL))
+                {
+                    var configuration = db.GetConfigurations().FirstOrDefault();
+                    if (configuration != null)
+                    {
+                        baseURL = configuration.BaseUrl;
+                    }
+                }
+                url = url.Contains("https") ? url : $"{baseURL}{url}";
+                using (HttpClient httpClient = new HttpClient())
+                {
+                    // Closes the project by sending DELETE to url/projectId.
+                    using (var request = new HttpRequestMessage(new HttpMethod("DELETE"), url + "/" + projectId))
+                    {
+                        request.Headers.TryAddWithoutValidation("Accept", "application/json");
+                        request.Headers.TryAddWithoutValidation("Authorization", "Bearer " + GetAuthorizeToken().Message);
+                        contentResposeMsg = await httpClient.SendAsync(request);
+                    }
+
+                }
+                if (contentResposeMsg.IsSuccessStatusCode)
+                {
+                    resMessage = await contentResposeMsg.Content.ReadAsStringAsync();
+                }
+                else
+                {
+                    resMessage = await contentResposeMsg.Content.ReadAsStringAsync();
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("DALDAVELTranslator :Error message :  " + ex.Message);
+            }
+        }
+
+    }
+}
