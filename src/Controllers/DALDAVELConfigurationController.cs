@@ -4,7 +4,6 @@ using EPiServer.ServiceLocation;
 using Newtonsoft.Json;
 using DALDAVEL.API;
 using DALDAVEL.Entity;
-using DALDAVEL.Helper;
 using DALDAVEL.HelperRepository;
 using DALDAVEL.Models;
 using System;

@@ -244,7 +244,7 @@ namespace DALDAVEL.Controllers
                 var res = CreateProject(_model, savedfilesid, metaDataList);
                 if (res != null)
                 {
-                    var projectDetails = JsonConvert.DeserializeObject<DALDAVELProjectDetails>(res);
+                    var projectDetails = JsonConvert.DeserializeObject<Entity.DALDAVELProjectDetails>(res);
                     
                     db.SaveProjectDetails(projectDetails, _model);
                     ViewData["Success"] = "Project Created Successfully!";

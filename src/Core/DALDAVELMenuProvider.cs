@@ -1,4 +1,5 @@
 using EPiServer.Security;
+using EPiServer.Shell;
 using EPiServer.Shell.Navigation;
 using DALDAVEL.HelperRepository;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using EPiServer.Framework.Blobs;
 using DALDAVEL.Entity;
 using System.Data.Entity;
 

@@ -161,7 +161,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                                             // Matches the file to a mapped page by comparing the
                                             // page id as text, e.g. TargetPages 42 matches
                                             // namespace "42".
-                                            DALDAVELProjectDetails root = languageMapping.Where(x => x.TargetPages.ToString() == pageId).FirstOrDefault();
+                                            Entity.DALDAVELProjectDetails root = languageMapping.Where(x => x.TargetPages.ToString() == pageId).FirstOrDefault();
                                             if (root != null)
                                             {
                                                 foreach (XmlElement XmlNode in xmlgroup)

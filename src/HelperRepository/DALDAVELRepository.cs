@@ -140,6 +140,7 @@ namespace DALDAVEL.HelperRepository
                 dbContext.DALDAVELProject.Add(_model);
                 // The same detail entity is reused for each page, so only its TargetPages changes
                 // between saves.
+                model.ProjectRef = _model;
                 foreach (var itemsNode in _model.TargetPagesList)
                 {
                     model.TargetPages = itemsNode.id;
