@@ -192,9 +192,8 @@ namespace DALDAVEL.DALDAVELScheduledJob
                                                 }
                                             }
                                             // A culture code with no mapping makes
-                                            // GetMappedLanguage return null, and FirstOrDefault on
-                                            // null throws, ending the whole run.
-                                            var targetLanguageCode = GetMappedLanguage(fileArray.TargetLanguage.CultureCode).FirstOrDefault();
+                                            // GetMappedLanguage return null, and the file is skipped.
+                                            var targetLanguageCode = GetMappedLanguage(fileArray.TargetLanguage.CultureCode)?.FirstOrDefault();
                                             // Only the first mapped CMS language is written, even
                                             // when the code maps to several.
                                             if (targetLanguageCode?.Trim().Length > 0)
