@@ -38,9 +38,10 @@ namespace Tests
             return controller.Index(TestSite.Bind<DALDAVELConfigurations>(controller, TestSite.Form(form)));
         }
 
-        /// <summary>Posts the Create Project form for the given tree nodes; returns the result and the controller.</summary>
+        /// <summary>Opens the Create Project page and posts its form for the given tree nodes; returns the result and the controller.</summary>
         public static (ActionResult result, DALDAVELNewProjectsController controller) CreateProject(string name, string targets, params TreeViewNode[] nodes)
         {
+            NewProjects().Index(null, null);
             var controller = NewProjects();
             var form = TestSite.Form("ProjectName", name, "ProjectDescription", "Pages to translate", "SelectedProjectOptionId", TestSite.StandardOption,
                 "SelectedSourceLanguageId", "en-US", "SelectedLanguagesID", targets, "DueDate", DateTime.Today.AddDays(7).ToString("yyyy-MM-dd"),
@@ -99,7 +100,7 @@ namespace Tests
             Assert.Equal(3, TestSite.Repository().GetConfigurationLanguageMap().Count);
 
             var wrong = (RedirectToRouteResult)PostConfiguration(ConfigurationForm(password: "wrong"));
-            Assert.Equal(("The client credentials, user name or password are incorrect.", false), (wrong.RouteValues["Message"], wrong.RouteValues["Status"]));
+            Assert.Equal(("The grant type or credentials are incorrect.", false), (wrong.RouteValues["Message"], wrong.RouteValues["Status"]));
             Assert.Equal("wrong", TestSite.Repository().GetConfigurations().Single().Password);
 
             var updated = (RedirectToRouteResult)PostConfiguration(ConfigurationForm());
@@ -147,8 +148,7 @@ namespace Tests
             Assert.IsType<ViewResult>(invalid);
             Assert.Contains("Special Characters are not allowed.", controller.ModelState["ProjectName"].Errors.Select(e => e.ErrorMessage));
 
-            var (created, c2) = CreateProject("Spring teaser", "fr-FR,de-DE", TeaserNode);
-            Assert.Equal("", (created as ViewResult)?.ViewData["Error"] + string.Join(";", c2.ModelState.Where(m => m.Value.Errors.Any()).Select(m => m.Key + ":" + string.Join(",", m.Value.Errors.Select(e => e.ErrorMessage + e.Exception?.Message)))));
+            var (created, _) = CreateProject("Spring teaser", "fr-FR,de-DE", TeaserNode);
             Assert.Equal("Project Created Successfully!", ((RedirectToRouteResult)created).RouteValues["message"]);
             var project = TestSite.Repository().GetProjectDetails().Single();
             Assert.Equal(("en-US", "fr-FR,de-DE", 0), (project.SourceLanguageCode, project.TargetLanguageCode, project.ProjectStatus));

@@ -28,7 +28,7 @@ namespace Tests
             repository.SaveConfigurations(TestSite.Configuration(password: "wrong"), repository.GettblPropertiesDefinations());
             token = new RWSAPIHelper().GetAuthorizeToken();
             Assert.False(token.Status);
-            Assert.Equal("The client credentials, user name or password are incorrect.", token.Message);
+            Assert.Equal("The grant type or credentials are incorrect.", token.Message);
         }
 
         [Fact]

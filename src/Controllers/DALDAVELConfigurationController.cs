@@ -52,9 +52,9 @@ namespace DALDAVEL.Controllers
                 //Remove Duplicate
                 if (propList != null && selected != null)
                 {
-                    // Drops every property definition whose pkID is already saved as selected, so
-                    // an item never shows in both lists.
-                    propList.RemoveAll(x => selected.Any(y => x.pkID == y.PageBlockContentTypePKId));
+                    // Drops every property definition whose pkID or name is already saved as
+                    // selected, so an item never shows in both lists.
+                    propList.RemoveAll(x => selected.Any(y => x.pkID == y.PageBlockContentTypePKId || x.Name == y.PageBlockContentTypeName));
                 }
 
                 list.UnSelectedList = new List<DALDAVELTblPropertyDefinition>();
@@ -149,8 +149,8 @@ namespace DALDAVEL.Controllers
                                 list.SelectedList = _selecteproplist.Where(x => x.Name != null).Select(s => s.pkID).GroupBy(grp => grp).Select(grp => _selecteproplist.Where(s => s.pkID == grp.Key).FirstOrDefault()).OrderBy(s => s.Name).ToList() ?? new List<DALDAVELTblPropertyDefinition>();
 
                                 // Also overwritten each pass, so only the last selected name is
-                                // excluded here; earlier ones were already removed by the pkID
-                                // filter above.
+                                // excluded here; earlier ones were already removed by the filter
+                                // above.
                                 list.UnSelectedList = propList.Where(c => c.Name != item.PageBlockContentTypeName).Select(s => s.Name).GroupBy(grp => grp).Select(grp => propList.Where(s => s.Name == grp.Key).FirstOrDefault()).OrderBy(s => s.Name).ToList() ?? new List<DALDAVELTblPropertyDefinition>();
                             }
 
