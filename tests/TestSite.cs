@@ -34,8 +34,9 @@ namespace Tests
         public static readonly IContentRepository Content = Site.SampleSite.Start();
 
         /// <summary>
-        /// EF on the private MariaDB, configured in code: under Mono, System.Web takes over the
-        /// configuration files once loaded, so the test's own config file is not read.
+        /// The test folder is the application root that requests map ~/ into; EF runs on the private
+        /// MariaDB, configured in code: under Mono, System.Web takes over the configuration files once
+        /// loaded, so the test's own config file is not read.
         /// </summary>
         static TestSite()
         {
