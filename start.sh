@@ -11,7 +11,7 @@ SITE_PORT=${SITE_PORT:-8080} SERVICE_PORT=${SERVICE_PORT:-5188} FCGI_PORT=${FCGI
 mkdir -p "$RUN"
 alive() { [ -f "$RUN/$1.pid" ] && kill -0 "$(cat "$RUN/$1.pid")" 2>/dev/null; }
 stop() { if alive "$1"; then kill "$(cat "$RUN/$1.pid")"; rm -f "$RUN/$1.pid"; fi; }
-wait_for() { for _ in $(seq 120); do curl -sf -o /dev/null "$1" && return 0; sleep 0.5; done; echo "not answering: $1" >&2; exit 1; }
+wait_for() { for _ in $(seq 120); do case $(curl -s -o /dev/null -w "%{http_code}" "$1") in 000|502|503) sleep 0.5 ;; *) return 0 ;; esac; done; echo "not answering: $1" >&2; exit 1; }
 
 services() {
   "$REPO/stubs/MariaDb/db.sh" start
