@@ -132,7 +132,7 @@ namespace EPiServer
                     nodes[data.ContentLink.ID] = new Node { ModelType = data.GetOriginalType(), MasterLanguage = data.Language.Name };
                 }
                 var node = Find(data.ContentLink);
-                var copy = data is PageData page ? (ContentData)page.CreateWritableClone() : ((BlockData)data).CreateWritableClone();
+                var copy = data.Clone<ContentData>();
                 copy.Status = action == SaveAction.Publish ? VersionStatus.Published : VersionStatus.CheckedOut;
                 copy.MakeReadOnly();
                 node.Branches[data.Language.Name] = copy;

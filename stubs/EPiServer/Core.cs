@@ -83,7 +83,7 @@ namespace EPiServer.Core
             if (IsReadOnly) throw new NotSupportedException("The content is read-only; use CreateWritableClone");
         }
 
-        protected T Clone<T>() where T : ContentData
+        internal T Clone<T>() where T : ContentData
         {
             var clone = (T)ContentFactory.Create(this.GetOriginalType());
             clone.name = name;
