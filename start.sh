@@ -2,7 +2,7 @@
 # Starts the example: MariaDB with the schema (stubs/MariaDb/db.sh), the translation service stand-in
 # (stubs/TranslationService) and the site (site/, nginx + fastcgi-mono-server4), all on 127.0.0.1.
 # Usage: ./start.sh [all|services|stop]   services = MariaDB and the translation service only (for the tests)
-# Ports (settings): SITE_PORT (8080), SERVICE_PORT (5188), DB_PORT (3307; site/web.config and tests/App.config name it too), FCGI_PORT (9000)
+# Ports (settings): SITE_PORT (8080), SERVICE_PORT (5188), DB_PORT (3307; site/web.config and tests/TestSite.cs name it too), FCGI_PORT (9000)
 set -e
 REPO=$(cd "$(dirname "$0")" && pwd)
 export DALDAVEL_RUN=${DALDAVEL_RUN:-$REPO/.run}
