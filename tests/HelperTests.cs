@@ -32,6 +32,10 @@ namespace Tests
             Assert.Equal(new[] { "Heading" }, DALDAVELCommonHelper.GetTranslatableProperties(TestSite.StartPage).Select(p => p.Name));
             Assert.Equal(new[] { "TeaserText" }, DALDAVELCommonHelper.GetTranslatableProperties(TestSite.TeaserBlock).Select(p => p.Name));
             Assert.Null(DALDAVELCommonHelper.GetTranslatableProperties(999));
+
+            var atOnce = new List<PropertyData>[40];
+            System.Threading.Tasks.Parallel.For(0, atOnce.Length, i => atOnce[i] = DALDAVELCommonHelper.GetTranslatableProperties(TestSite.StartPage));
+            Assert.All(atOnce, properties => Assert.Equal(new[] { "Heading" }, properties.Select(p => p.Name)));
         }
 
         [Fact]

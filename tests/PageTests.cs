@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Web.Mvc;
 using DALDAVEL;
 using DALDAVEL.Controllers;
@@ -42,6 +43,11 @@ namespace Tests
         public static (ActionResult result, DALDAVELNewProjectsController controller) CreateProject(string name, string targets, params TreeViewNode[] nodes)
         {
             NewProjects().Index(null, null);
+            return PostProject(name, targets, nodes);
+        }
+
+        static (ActionResult result, DALDAVELNewProjectsController controller) PostProject(string name, string targets, params TreeViewNode[] nodes)
+        {
             var controller = NewProjects();
             var form = TestSite.Form("ProjectName", name, "ProjectDescription", "Pages to translate", "SelectedProjectOptionId", TestSite.StandardOption,
                 "SelectedSourceLanguageId", "en-US", "SelectedLanguagesID", targets, "DueDate", DateTime.Today.AddDays(7).ToString("yyyy-MM-dd"),
@@ -51,6 +57,7 @@ namespace Tests
 
         public static readonly TreeViewNode StartNode = new TreeViewNode { id = TestSite.StartPage, parent = 1, text = "Start" };
         public static readonly TreeViewNode TeaserNode = new TreeViewNode { id = TestSite.TeaserBlock, parent = TestSite.StartPage, text = "Welcome teaser(B)" };
+        public static readonly TreeViewNode LinksNode = new TreeViewNode { id = TestSite.LinksBlock, parent = TestSite.StartPage, text = "Useful links(B)" };
 
         [Fact]
         public void Menu_top_item_opens_Configuration_until_a_configuration_is_saved_then_Create_Project()
@@ -148,6 +155,10 @@ namespace Tests
             Assert.IsType<ViewResult>(invalid);
             Assert.Contains("Special Characters are not allowed.", controller.ModelState["ProjectName"].Errors.Select(e => e.ErrorMessage));
 
+            var (refused, _) = CreateProject("Root only", "fr-FR", new TreeViewNode { id = 1, text = "Root" });
+            Assert.Equal("Something went wrong!!", ((RedirectToRouteResult)refused).RouteValues["errorMessage"]);
+            Assert.Empty(TestSite.Repository().GetProjectDetails());
+
             var (created, _) = CreateProject("Spring teaser", "fr-FR,de-DE", TeaserNode);
             Assert.Equal("Project Created Successfully!", ((RedirectToRouteResult)created).RouteValues["message"]);
             var project = TestSite.Repository().GetProjectDetails().Single();
@@ -159,6 +170,20 @@ namespace Tests
             Assert.Equal("Spring teaser", remote.Name);
             Assert.Equal(2, remote.LanguagePairDetails.Count);
             Assert.All(remote.LanguagePairDetails, l => Assert.Equal(2, l.Files.Count));
+            var teaserFile = api.GetCallService("/files/" + project.ProjectCreationId + "/" + remote.LanguagePairDetails[0].Files[0].Id, out _);
+            Assert.Contains("<TeaserText><![CDATA[[fr-FR] Our services in short.]]></TeaserText>", teaserFile);
+
+            var (withLinks, _) = CreateProject("Links", "fr-FR", LinksNode);
+            Assert.Equal("Project Created Successfully!", Assert.IsType<RedirectToRouteResult>(withLinks).RouteValues["message"]);
+        }
+
+        [Fact]
+        public void A_project_form_posted_first_after_a_restart_is_uploaded_and_created()
+        {
+            TestSite.Configure();
+            typeof(RWSAPIHelper).GetField("baseURL", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
+            var (created, _) = PostProject("After restart", "fr-FR", StartNode);
+            Assert.Equal("Project Created Successfully!", Assert.IsType<RedirectToRouteResult>(created).RouteValues["message"]);
         }
 
         [Fact]

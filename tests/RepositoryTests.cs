@@ -35,6 +35,12 @@ namespace Tests
             Assert.Equal("XhtmlString", repository.GetConfigurationDetails().Single().PageBlockContentTypeName);
             Assert.Equal(3, repository.GetConfigurationLanguageMap().Count);
             Assert.Equal("fr-CA", repository.GetConfigurationLanguageMap().Single(m => m.EpiLanguageCode == "fr").DALDAVELLanguageCode);
+
+            var none = TestSite.Configuration(password: "changed");
+            none.ID = saved.ID;
+            none.SelectedID = null;
+            Assert.ThrowsAny<Exception>(() => TestSite.Repository().UpdateConfigurations(none, types));
+            Assert.Equal(TestSite.Password, TestSite.Repository().GetConfigurations().Single().Password);
         }
 
         [Fact]
@@ -48,12 +54,11 @@ namespace Tests
         [Fact]
         public void Project_is_saved_with_a_detail_row_per_page_linked_to_it_and_its_status_updated()
         {
-            var project = new DALDAVELProject
-            {
-                ProjectName = "Spring", ProjectDescription = "Pages", SelectedProjectOptionId = TestSite.StandardOption,
-                SelectedSourceLanguageId = "en-US", SelectedLanguagesID = "fr-FR,de-DE", DueDate = DateTime.Today.AddDays(7),
-                TargetPages = "[]", TargetPagesList = new List<TreeViewNode> { new TreeViewNode { id = 4 }, new TreeViewNode { id = 3 } },
-            };
+            var tooLong = Project(new string('x', 60));
+            Assert.ThrowsAny<Exception>(() => TestSite.Repository().SaveProjectDetails(new DALDAVELProjectDetails { ProjectId = "p-0" }, tooLong));
+            Assert.Empty(TestSite.Repository().GetProjectDetails());
+
+            var project = Project("Spring");
             TestSite.Repository().SaveProjectDetails(new DALDAVELProjectDetails { ProjectId = "p-1" }, project);
 
             var repository = TestSite.Repository();
@@ -64,5 +69,12 @@ namespace Tests
             repository.UpdateProjectStatus(4, "p-1");
             Assert.Equal(4, TestSite.Repository().GetProjectDetails().Single().ProjectStatus);
         }
+
+        static DALDAVELProject Project(string name) => new DALDAVELProject
+        {
+            ProjectName = name, ProjectDescription = "Pages", SelectedProjectOptionId = TestSite.StandardOption,
+            SelectedSourceLanguageId = "en-US", SelectedLanguagesID = "fr-FR,de-DE", DueDate = DateTime.Today.AddDays(7),
+            TargetPages = "[]", TargetPagesList = new List<TreeViewNode> { new TreeViewNode { id = 4 }, new TreeViewNode { id = 3 } },
+        };
     }
 }

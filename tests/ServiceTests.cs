@@ -40,6 +40,8 @@ namespace Tests
             var path = Path.GetFullPath("upload-test.xml");
             System.IO.File.WriteAllText(path, "<articles><article><id pageId=\"4\" xmlns=\"4\"><fields><Heading>&lt;![CDATA[Welcome]]&gt;</Heading></fields></id></article></articles>");
 
+            api.PostXMLCallService("/files/" + TestSite.StandardOption, new FileUpload { fileName = "missing.xml", file = Path.GetFullPath("missing.xml") }, out var missing);
+            Assert.Contains("missing.xml", (string)Newtonsoft.Json.Linq.JObject.Parse(missing)["Message"]);
             var upload = api.PostXMLCallService("/files/" + TestSite.StandardOption, new FileUpload { fileName = "upload-test.xml", file = path }, out var error);
             Assert.Equal("", error);
             var fileId = JsonConvert.DeserializeObject<List<DALDAVELProjectUploadFileRoot>>(upload).Single().FileId;

@@ -19,12 +19,22 @@ using DALDAVEL.Entity;
 using DALDAVEL.HelperRepository;
 using DALDAVEL.Models;
 using EPiServer;
+using EPiServer.Core;
+using EPiServer.DataAccess;
+using EPiServer.DataAnnotations;
+using EPiServer.Security;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
+    public class LinksBlock : BlockData
+    {
+        [CultureSpecific] public virtual string LinksHeading { get; set; }
+        public virtual IList<ContentReference> Links { get; set; }
+    }
+
     public static class TestSite
     {
         public static readonly string BaseUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("SERVICE_PORT") ?? "5188");
@@ -32,6 +42,17 @@ namespace Tests
         public const string StandardOption = "3f2c8a1e-0b5d-4c6f-9a7e-1d2b3c4d5e6f";
         public const int StartPage = 4, TeaserBlock = 3, AboutPage = 5;
         public static readonly IContentRepository Content = Site.SampleSite.Start();
+        public static readonly int LinksBlock = SaveLinksBlock();
+
+        /// <summary>A block of a type straight on BlockData, with a list of references beside its text.</summary>
+        static int SaveLinksBlock()
+        {
+            var block = Content.GetDefault<LinksBlock>(new ContentReference(StartPage), Site.SampleSite.English);
+            block.Name = "Useful links";
+            block.LinksHeading = "Useful links";
+            block.Links = new List<ContentReference> { new ContentReference(AboutPage) };
+            return Content.Save((IContent)block, SaveAction.Publish, AccessLevel.NoAccess).ID;
+        }
 
         /// <summary>
         /// The test folder is the application root that requests map ~/ into; EF runs on the private

@@ -103,8 +103,10 @@ namespace DALDAVEL.API
         {
             int counter = 0;
             // Walks the request cookies by index and sends an expired copy of each one in the
-            // response.
-            while (counter <= _context.Request.Cookies.Count - 1)
+            // response. The count is taken once: each Delete also appends its expired cookie to
+            // the request collection.
+            int count = _context.Request.Cookies.Count;
+            while (counter <= count - 1)
             {
                 if (_context.Request.Cookies[counter] != null)
                     Delete(_context.Request.Cookies[counter].Name);

@@ -17,6 +17,6 @@ namespace DALDAVEL.Constants
         /// Removes CDATA wrappers, both raw and HTML-escaped, and turns escaped curly quotes into
         /// literal characters.
         /// </summary>
-        public static Dictionary<string, string> escapeSpecialCharactersDictionary = new Dictionary<string, string>() { { "&lt;![CDATA[","" }, { "]]&gt;", "" }, { "<![CDATA[", "" }, { "]]>", "" }, {"&ldquo;", "“"}, {"&rdquo;;", "”"} };
+        public static Dictionary<string, string> escapeSpecialCharactersDictionary = new Dictionary<string, string>() { { "&lt;![CDATA[","" }, { "]]&gt;", "" }, { "<![CDATA[", "" }, { "]]>", "" }, {"&ldquo;", "“"}, {"&rdquo;", "”"} };
     }
 }

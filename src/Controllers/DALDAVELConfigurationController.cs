@@ -262,11 +262,11 @@ namespace DALDAVEL.Controllers
 
                             if (_match != null)
                             {
-                                // Sets the site language code on the deserialized object itself;
-                                // two site languages with the same two-letter code share one
-                                // object, so the later ID wins for both entries.
-                                _match.EpiEnabledLanguageCode = item.LanguageID;
-                                mapDALDAVELLanguageList.Add(_match);
+                                // A copy per site language, as on the GET, so two site languages
+                                // with the same two-letter code keep their own IDs.
+                                Language modelLng = new Language
+                                { Name = _match.Name, LanguageCode = _match.LanguageCode, Variants = _match.Variants, EpiEnabledLanguageCode = item.LanguageID };
+                                mapDALDAVELLanguageList.Add(modelLng);
                             }
                             else
                             {

@@ -151,7 +151,8 @@ namespace DALDAVEL.Controllers
 
                     var targets = GetAllContentTypes();
 
-                    ViewBag.JsonItem = JsonConvert.SerializeObject(targets);
+                    // The first node per id, as on the GET, so the client tree gets unique ids.
+                    ViewBag.JsonItem = JsonConvert.SerializeObject(targets.GroupBy(y => y.id).Select(g => g.First()));
                     return View("Index", _model);
                 }
 
@@ -239,8 +240,8 @@ namespace DALDAVEL.Controllers
 
 
                 }
-                // CreateProject returns null when the call throws, which leads to the generic
-                // error redirect.
+                // CreateProject returns null when the service refuses the project or the call
+                // throws, which leads to the generic error redirect.
                 var res = CreateProject(_model, savedfilesid, metaDataList);
                 if (res != null)
                 {
@@ -575,7 +576,7 @@ namespace DALDAVEL.Controllers
 
         /// <summary>
         /// Builds the project payload and posts it to the service. It returns the raw response, or
-        /// null on any exception.
+        /// null when the service refuses it or on any exception.
         /// </summary>
         private string CreateProject(DALDAVELProject _model, List<string> savedfilesid, List<API.Models.MetaData> metaDataList)
         {
@@ -616,7 +617,7 @@ namespace DALDAVEL.Controllers
                 JSONresult = javaScriptSerializer.Serialize(createProject);
 
 
-                var newProject = _daldavelApiHelper.PostCallService("/projects", JSONresult).ToString();
+                var newProject = _daldavelApiHelper.PostCallService("/projects", JSONresult);
 
                 return newProject;
 
@@ -696,26 +697,31 @@ namespace DALDAVEL.Controllers
         }
 
         /// <summary>
-        /// Writes one field as an element named after the property. A list of strings is joined
-        /// with "--", for example ["a","b"] becomes "a--b". A null list writes nothing, while any
-        /// other null value writes an empty payload.
+        /// Writes one field as an element named after the property, its text in a CDATA section. A
+        /// list of strings is joined with "--", for example ["a","b"] becomes "a--b". A null list,
+        /// or a list of anything but strings (references, numbers), writes nothing, while any
+        /// other null value writes an empty section.
         /// </summary>
         private void Writepropertiestoxmlfile(XmlWriter writer, PropertyData items)
         {
 
             if(items.PropertyValueType.Name.Equals("IList`1"))
             {
-                if (items.Value != null)
+                if (items.Value is IList<string>)
                 {
                     string contentDataTxt = string.Join("--", (IList<string>)items.Value);
 
-                    writer.WriteElementString(items.Name, "<![CDATA[" + contentDataTxt + "]]>");
+                    writer.WriteStartElement(items.Name);
+                    writer.WriteCData(contentDataTxt);
+                    writer.WriteEndElement();
                 }
                 
             }
             else
             {
-                writer.WriteElementString(items.Name, "<![CDATA[" + items.Value?.ToString() + "]]>");
+                writer.WriteStartElement(items.Name);
+                writer.WriteCData(items.Value?.ToString());
+                writer.WriteEndElement();
             }
            
         }

@@ -115,8 +115,8 @@ namespace DALDAVEL.Controllers
 
                 }
                 // A full page of ten is taken to mean more pages may follow; an exact multiple
-                // gives one more empty page.
-                ViewBag.HasMoreItems = (jResult.Count() == pageSize);
+                // gives one more empty page. An empty body gives no list and no more pages.
+                ViewBag.HasMoreItems = (jResult?.Count() == pageSize);
                 ViewBag.CurrentPage = pageNumber;
                 ViewBag.PageSize = pageSize;
                 ViewBag.CurrentPageItemCount = projectsList.DetailList.Count();

@@ -11,17 +11,17 @@ using System.Linq;
 namespace DALDAVEL.HelperRepository
 {
     /// <summary>
-    /// Static helper sharing one repository and one DbContext for the process lifetime.
+    /// Static helper; each read gets its own repository and DbContext.
     /// </summary>
     public static class DALDAVELCommonHelper
     {
         private static readonly ILogger _logger = LogManager.GetLogger();
         private static IContentLoader _contentLoader = ServiceLocator.Current.GetInstance<IContentLoader>();
         /// <summary>
-        /// Created once when the type first loads; every call reuses this context and whatever it
-        /// has tracked.
+        /// A new repository and context on each use: a context is not thread-safe, and a shared one
+        /// would keep what it has tracked.
         /// </summary>
-        private static readonly DALDAVELRepository db = new DALDAVELRepository(new DALDAVEL_DbContext());
+        private static DALDAVELRepository db => new DALDAVELRepository(new DALDAVEL_DbContext());
         /// <summary>
         /// Returns the properties of content ID whose names match a field chosen in configuration;
         /// null on any failure.

@@ -95,8 +95,8 @@ namespace DALDAVEL.HelperRepository
                     dbContext.DALDAVELPageBlockPropertiesContentTypes.Add(properties);
                     dbContext.SaveChanges();
                 }
-                // Throws if UnSelectedMapDALDAVELLanguageList is null; the catch logs it and keeps
-                // rows already saved.
+                // Throws if UnSelectedMapDALDAVELLanguageList is null; the catch logs and rethrows
+                // it, and rows already saved stay.
                 if (model.UnSelectedMapDALDAVELLanguageList.Count > 0)
                 {
                     foreach (var LanguageMap in model.UnSelectedMapDALDAVELLanguageList)
@@ -118,11 +118,12 @@ namespace DALDAVEL.HelperRepository
             catch (Exception ex)
             {
                 _logger.Error("DALDAVELTranslator" + ex.Message);
+                throw;
             }
         }
         /// <summary>
         /// Saves a project and its detail rows in one transaction; any failure rolls back
-        /// everything.
+        /// everything and is rethrown.
         /// </summary>
         public void SaveProjectDetails(Entity.DALDAVELProjectDetails model, DALDAVELProject _model)
         {
@@ -153,8 +154,9 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception)
             {
-                // The exception is swallowed; the caller gets no sign the save was rolled back.
+                // Rolled back, then rethrown so the caller does not report the project as saved.
                 Transaction.Rollback();
+                throw;
             }
         }
 
@@ -167,7 +169,7 @@ namespace DALDAVEL.HelperRepository
             try
             {
                 // First throws on an empty table, so the null check below never sees null; the
-                // catch logs it.
+                // catch logs and rethrows it.
                 var result = dbContext.Configurations.First();
                 if (result != null)
                 {
@@ -185,8 +187,8 @@ namespace DALDAVEL.HelperRepository
                     // Old rows are removed before the new set is added; both land in the next
                     // SaveChanges.
                     dbContext.DALDAVELPageBlockPropertiesContentTypes.RemoveRange(existingData);
-                    // With SelectedID null, the removals and field changes are never saved,
-                    // because SaveChanges is called only inside this block.
+                    // With SelectedID null no property rows are added, and SaveChanges refuses the
+                    // update because SelectedID is required; the caller gets that error.
                     if (model.SelectedID != null)
                     {
                         foreach (int data in model.SelectedID)
@@ -198,39 +200,40 @@ namespace DALDAVEL.HelperRepository
                             };
                             properties.Add(DALDAVELPro);
                         }
-                        dbContext.DALDAVELPageBlockPropertiesContentTypes.AddRange(properties);
-                        dbContext.SaveChanges();
-
-                        // Deletes only maps tied to this configuration's ID.
-                        var LanguageMaps = dbContext.DALDAVELLanguageMappingConfigurations.Where(x => x.ConfigurationRefId == result.ID).ToList();
-                        foreach (var map in LanguageMaps)
-                        {
-                            dbContext.DALDAVELLanguageMappingConfigurations.Remove(map);
-                        }
-                        if (model.UnSelectedMapDALDAVELLanguageList.Count > 0)
-                        {
-                            foreach (var LanguageMap in model.UnSelectedMapDALDAVELLanguageList)
-                            {
-                                var LanguageMappings = new DALDAVELLanguageMappingConfiguration()
-                                {
-                                    ConfigurationRefId = model.ID,
-                                    EpiLanguageCode = LanguageMap.EpiEnabledLanguageCode,
-                                    DALDAVELLanguageCode = LanguageMap.SelectedLanguageCode,
-                                    IsActive = true,
-                                    ModifiedDate = DateTime.Now,
-                                    CreatedDate = DateTime.Now
-                                };
-                                dbContext.DALDAVELLanguageMappingConfigurations.Add(LanguageMappings);
-                                dbContext.SaveChanges();
-                            }
-                        }
-                        dbContext.SaveChanges();
                     }
+                    dbContext.DALDAVELPageBlockPropertiesContentTypes.AddRange(properties);
+                    dbContext.SaveChanges();
+
+                    // Deletes only maps tied to this configuration's ID.
+                    var LanguageMaps = dbContext.DALDAVELLanguageMappingConfigurations.Where(x => x.ConfigurationRefId == result.ID).ToList();
+                    foreach (var map in LanguageMaps)
+                    {
+                        dbContext.DALDAVELLanguageMappingConfigurations.Remove(map);
+                    }
+                    if (model.UnSelectedMapDALDAVELLanguageList.Count > 0)
+                    {
+                        foreach (var LanguageMap in model.UnSelectedMapDALDAVELLanguageList)
+                        {
+                            var LanguageMappings = new DALDAVELLanguageMappingConfiguration()
+                            {
+                                ConfigurationRefId = model.ID,
+                                EpiLanguageCode = LanguageMap.EpiEnabledLanguageCode,
+                                DALDAVELLanguageCode = LanguageMap.SelectedLanguageCode,
+                                IsActive = true,
+                                ModifiedDate = DateTime.Now,
+                                CreatedDate = DateTime.Now
+                            };
+                            dbContext.DALDAVELLanguageMappingConfigurations.Add(LanguageMappings);
+                            dbContext.SaveChanges();
+                        }
+                    }
+                    dbContext.SaveChanges();
                 }
             }
             catch (Exception ex)
             {
                 _logger.Error("DALDAVELTranslator" + ex.Message);
+                throw;
             }
         }
         public System.Collections.Generic.List<DALDAVELProject> GetProjectDetails()

@@ -22,15 +22,18 @@ namespace DALDAVEL.HelperRepository
     {
         private static readonly ILogger _logger = LogManager.GetLogger();
         /// <summary>
-        /// Shared by all instances; filled on first GET or mark-complete call and kept until the
-        /// process restarts.
+        /// Shared by all instances; filled by the first call and kept until the process restarts.
         /// </summary>
         static string baseURL = string.Empty;
-        private static readonly DALDAVELRepository db = new DALDAVELRepository(new DALDAVEL_DbContext());
+        /// <summary>
+        /// A new repository and context on each use, since a context is not thread-safe.
+        /// </summary>
+        private static DALDAVELRepository db => new DALDAVELRepository(new DALDAVEL_DbContext());
 
         /// <summary>
         /// Returns the body on success; on an HTTP error returns the body too and copies it to
-        /// ErrorMsg; null if the request throws.
+        /// ErrorMsg; null if the request throws, with the exception's message in ErrorMsg as
+        /// {"Message": ...}.
         /// </summary>
         public string GetCallService(string url, out string ErrorMsg)
         {
@@ -73,6 +76,7 @@ namespace DALDAVEL.HelperRepository
                 catch (Exception ex)
                 {
                     _logger.Error("DALDAVELTranslator :  " + ex.Message);
+                    ErrorMsg = JsonConvert.SerializeObject(new { Message = ex.Message });
                 }
             }
 
@@ -84,8 +88,8 @@ namespace DALDAVEL.HelperRepository
         }
 
         /// <summary>
-        /// Posts JSON to a path under the base URL and returns the response body, or an empty
-        /// string if it throws.
+        /// Posts JSON to a path under the base URL and returns the response body, or null if the
+        /// service refuses it or the call throws.
         /// </summary>
         public string PostCallService(string url, string content)
         {
@@ -95,8 +99,8 @@ namespace DALDAVEL.HelperRepository
             {
                 using (HttpClient httpClient = new HttpClient())
                 {
-                    // Relies on baseURL already set by an earlier GET or mark-complete call; if
-                    // empty, the path alone is used.
+                    // Loads the base URL while it is still empty, as the GET does.
+                    if (string.IsNullOrEmpty(baseURL)) baseURL = db.GetConfigurations()?.FirstOrDefault()?.BaseUrl;
                     url = baseURL + url;
                     httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", GetAuthorizeToken().Message);
                     var stringContent = new StringContent(content, Encoding.UTF8, "application/json");
@@ -105,7 +109,10 @@ namespace DALDAVEL.HelperRepository
                     responseValue = response.Result.Content.ReadAsStringAsync().Result;
                     contentResposeMsg = response.Result;
                     if (!contentResposeMsg.IsSuccessStatusCode)
+                    {
                         _logger.Error("DALDAVELTranslatorFailed to retrieve the API response");
+                        return null;
+                    }
                 }
 
 
@@ -113,19 +120,20 @@ namespace DALDAVEL.HelperRepository
             catch (Exception ex)
             {
                 _logger.Error("DALDAVELTranslator :  " + ex.Message);
-                return responseValue;
+                return null;
             }
             return responseValue;
         }
         /// <summary>
         /// Uploads one file as XML multipart; on success returns the body, otherwise the error
-        /// text, from either the service or the exception.
+        /// text, also in ErrorMsg: the service's, or the exception's message as {"Message": ...}.
         /// </summary>
         public string PostXMLCallService(string url, [FromBody] FileUpload file, out string ErrorMsg)
         {
             ErrorMsg = string.Empty;
             try
             {
+                if (string.IsNullOrEmpty(baseURL)) baseURL = db.GetConfigurations()?.FirstOrDefault()?.BaseUrl;
                 var nclient = new RestClient(baseURL + url);
                 // -1 turns off RestSharp's timeout, so a slow upload waits.
                 nclient.Timeout = -1;
@@ -151,15 +159,16 @@ namespace DALDAVEL.HelperRepository
             catch (Exception ex)
             {
                 _logger.Error("DALDAVELTranslator :  " + ex.Message);
-                return ex.Message;
+                ErrorMsg = JsonConvert.SerializeObject(new { Message = ex.Message });
+                return ErrorMsg;
             }
         }
         /// <summary>
-        /// Returns the raw response; an empty HttpResponseMessage, whose status is OK, when the
-        /// call throws.
+        /// Returns the raw response; one with status InternalServerError when the call throws.
         /// </summary>
         public HttpResponseMessage PutCallService(string url, string content)
         {
+            if (string.IsNullOrEmpty(baseURL)) baseURL = db.GetConfigurations()?.FirstOrDefault()?.BaseUrl;
             url = $"{baseURL}{url}";
             var contentResposeMsg = new HttpResponseMessage();
 
@@ -185,6 +194,7 @@ namespace DALDAVEL.HelperRepository
             catch (Exception ex)
             {
                 _logger.Error("DALDAVELTranslator Error message :  " + ex.Message);
+                contentResposeMsg = new HttpResponseMessage(HttpStatusCode.InternalServerError);
             }
             return contentResposeMsg;
         }
@@ -193,6 +203,7 @@ namespace DALDAVEL.HelperRepository
         /// </summary>
         public string DeleteCallService(string url)
         {
+            if (string.IsNullOrEmpty(baseURL)) baseURL = db.GetConfigurations()?.FirstOrDefault()?.BaseUrl;
             url = $"{baseURL}{url}";
             string output = null;
             try
@@ -222,9 +233,9 @@ namespace DALDAVEL.HelperRepository
             try
             {
                 DALDAVEL_DbContext dbContext = new DALDAVEL_DbContext();
-                // Uses a new context rather than the shared one, so it reads the current stored
-                // settings.
+                // Uses a new context, disposed once read, so it reads the current stored settings.
                 var dbconfigs = dbContext.Configurations.FirstOrDefault();
+                dbContext.Dispose();
                 if (dbconfigs != null)
                 {
                     // The leading space is part of the URL string passed to RestClient.
@@ -273,8 +284,8 @@ namespace DALDAVEL.HelperRepository
         }
 
         /// <summary>
-        /// async void: callers cannot await it or see its failures; exceptions are only logged
-        /// here.
+        /// async void: callers cannot await it or see its failures; a refusal and exceptions are
+        /// only logged here.
         /// </summary>
         public async void UpdateStatusMarkAsCompleteCallService(string url, string projectId)
         {
@@ -309,6 +320,7 @@ namespace DALDAVEL.HelperRepository
                 else
                 {
                     resMessage = await contentResposeMsg.Content.ReadAsStringAsync();
+                    _logger.Error("DALDAVELTranslator :Error message :  " + resMessage);
                 }
             }
             catch (Exception ex)

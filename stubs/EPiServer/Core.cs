@@ -148,6 +148,7 @@ namespace EPiServer.Core
     public class PropertyStringList : PropertyData { public override Type PropertyValueType => typeof(IList<string>); }
     public class PropertyContentArea : PropertyData { public override Type PropertyValueType => typeof(ContentArea); }
     public class PropertyContentReference : PropertyData { public override Type PropertyValueType => typeof(ContentReference); }
+    public class PropertyContentReferenceList : PropertyData { public override Type PropertyValueType => typeof(IList<ContentReference>); }
     public class PropertyBoolean : PropertyData { public override Type PropertyValueType => typeof(bool); }
     public class PropertyNumber : PropertyData { public override Type PropertyValueType => typeof(int); }
 
@@ -173,6 +174,7 @@ namespace EPiServer.Core
             { typeof(string), typeof(PropertyString) }, { typeof(XhtmlString), typeof(PropertyXhtmlString) },
             { typeof(IList<string>), typeof(PropertyStringList) }, { typeof(ContentArea), typeof(PropertyContentArea) },
             { typeof(ContentReference), typeof(PropertyContentReference) }, { typeof(PageReference), typeof(PropertyContentReference) },
+            { typeof(IList<ContentReference>), typeof(PropertyContentReferenceList) },
             { typeof(bool), typeof(PropertyBoolean) }, { typeof(int), typeof(PropertyNumber) },
         };
 
