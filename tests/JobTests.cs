@@ -33,10 +33,20 @@ namespace Tests
             var block = (TeaserBlock)TestSite.Content.Get<TeaserBlock>(new ContentReference(TestSite.TeaserBlock)).CreateWritableClone();
             block.TeaserHeading = stamp;
             TestSite.Content.Save((IContent)block, SaveAction.Publish, AccessLevel.NoAccess);
+            var links = (LinksBlock)TestSite.Content.Get<LinksBlock>(new ContentReference(TestSite.LinksBlock)).CreateWritableClone();
+            links.LinksHeading = stamp;
+            TestSite.Content.Save((IContent)links, SaveAction.Publish, AccessLevel.NoAccess);
             return stamp;
         }
 
         static string Run() => new DALDAVELFetchProjects().Execute();
+
+        /// <summary>Updates the saved configuration with the given one, as the Configuration page does on a later save.</summary>
+        static void Reconfigure(DALDAVEL.Entity.DALDAVELConfigurations update)
+        {
+            update.ID = TestSite.Repository().GetConfigurations().Single().ID;
+            TestSite.Repository().UpdateConfigurations(update, TestSite.Repository().GettblPropertiesDefinations());
+        }
 
         [Fact]
         public void Job_writes_each_target_file_into_the_mapped_language_branch_and_completes_the_project()
@@ -53,7 +63,7 @@ namespace Tests
             Assert.Equal(new[] { "[fr-FR] news", "about us" }, french.Tags);
             Assert.Equal(VersionStatus.Published, ((ContentData)(IContent)french).Status);
             Assert.Equal("[de-DE] " + stamp, Branch<TeaserBlock>(TestSite.TeaserBlock, "de").TeaserHeading);
-            Assert.Equal("[de-DE] Our services in short", Branch<TeaserBlock>(TestSite.TeaserBlock, "de").TeaserText);
+            Assert.Equal("[de-DE] Our services in short.", Branch<TeaserBlock>(TestSite.TeaserBlock, "de").TeaserText);
 
             var project = TestSite.Repository().GetProjectDetails().Single();
             Assert.Equal(4, project.ProjectStatus);
@@ -68,15 +78,17 @@ namespace Tests
         public void Existing_branches_of_pages_and_blocks_are_updated()
         {
             TestSite.Configure();
-            PageTests.CreateProject("First round", "fr-FR", PageTests.StartNode, PageTests.TeaserNode);
+            PageTests.CreateProject("First round", "fr-FR", PageTests.StartNode, PageTests.TeaserNode, PageTests.LinksNode);
             Run();
             Assert.NotNull(Branch<StartPage>(TestSite.StartPage, "fr"));
+            Assert.NotNull(Branch<LinksBlock>(TestSite.LinksBlock, "fr"));
 
             var stamp = ChangeMaster();
-            PageTests.CreateProject("Second round", "fr-FR", PageTests.StartNode, PageTests.TeaserNode);
+            PageTests.CreateProject("Second round", "fr-FR", PageTests.StartNode, PageTests.TeaserNode, PageTests.LinksNode);
             Assert.Equal("All projects fetched successfully", Run());
             Assert.Equal("[fr-FR] " + stamp, Branch<StartPage>(TestSite.StartPage, "fr").Heading);
             Assert.Equal("[fr-FR] " + stamp, Branch<TeaserBlock>(TestSite.TeaserBlock, "fr").TeaserHeading);
+            Assert.Equal("[fr-FR] " + stamp, Branch<LinksBlock>(TestSite.LinksBlock, "fr").LinksHeading);
         }
 
         [Fact]
@@ -86,13 +98,30 @@ namespace Tests
             var stamp = ChangeMaster();
             PageTests.CreateProject("Unmapped German", "fr-FR,de-DE", PageTests.StartNode);
             var update = TestSite.Configuration();
-            update.ID = TestSite.Repository().GetConfigurations().Single().ID;
             update.UnSelectedMapDALDAVELLanguageList[2].SelectedLanguageCode = "de-AT";
-            TestSite.Repository().UpdateConfigurations(update, TestSite.Repository().GettblPropertiesDefinations());
+            Reconfigure(update);
 
             Assert.Equal("All projects fetched successfully", Run());
             Assert.Equal("[fr-FR] " + stamp, Branch<StartPage>(TestSite.StartPage, "fr").Heading);
             Assert.NotEqual("[de-DE] " + stamp, Branch<StartPage>(TestSite.StartPage, "de")?.Heading);
+            Assert.Equal(4, TestSite.Repository().GetProjectDetails().Single().ProjectStatus);
+        }
+
+        [Fact]
+        public void A_project_whose_files_cannot_be_fetched_stays_open_and_is_applied_on_a_later_run()
+        {
+            TestSite.Configure();
+            var stamp = ChangeMaster();
+            PageTests.CreateProject("Fetched later", "fr-FR", PageTests.StartNode);
+            Reconfigure(TestSite.Configuration(password: "expired"));
+
+            Assert.Equal("These projects stay open for the next run: Fetched later", Run());
+            Assert.Equal(0, TestSite.Repository().GetProjectDetails().Single().ProjectStatus);
+            Assert.NotEqual("[fr-FR] " + stamp, Branch<StartPage>(TestSite.StartPage, "fr")?.Heading);
+
+            Reconfigure(TestSite.Configuration());
+            Assert.Equal("All projects fetched successfully", Run());
+            Assert.Equal("[fr-FR] " + stamp, Branch<StartPage>(TestSite.StartPage, "fr").Heading);
             Assert.Equal(4, TestSite.Repository().GetProjectDetails().Single().ProjectStatus);
         }
 

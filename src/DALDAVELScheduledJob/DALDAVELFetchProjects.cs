@@ -36,8 +36,8 @@ namespace DALDAVEL.DALDAVELScheduledJob
     public class DALDAVELFetchProjects : ScheduledJobBase
     {
         /// <summary>
-        /// Set by Stop on another thread and read only once, after every project has been
-        /// processed.
+        /// Set by Stop on another thread and read before each project, so a stop ends the run
+        /// between projects.
         /// </summary>
         private bool _stopSignaled;
         private readonly IContentRepository _contentRepository;
@@ -71,8 +71,8 @@ namespace DALDAVEL.DALDAVELScheduledJob
 
 
         /// <summary>
-        /// Only raises the flag; the loop in Execute does not check it, so the current run finishes
-        /// before the stop message is returned.
+        /// Only raises the flag; the loop in Execute finishes the current project, then stops and
+        /// returns the stop message.
         /// </summary>
         public override void Stop()
         {
@@ -80,13 +80,16 @@ namespace DALDAVEL.DALDAVELScheduledJob
         }
 
         /// <summary>
-        /// Runs one pass over projects with status 0. Each project with a creation id is marked
-        /// with status 4 and completed remotely even when no file was applied. Any exception ends
-        /// the run and its message becomes the job result.
+        /// Runs one pass over projects with status 0. A project with a creation id is marked with
+        /// status 4 and completed remotely once its token, fetch and every download succeeded;
+        /// otherwise it stays open for the next run. Any exception ends the run and its message
+        /// becomes the job result.
         /// </summary>
         public override string Execute()
         {
             string result;
+            // Names of the projects left open on this run.
+            var openProjects = new List<string>();
             try
             {
                 // The query is deferred, so Count and the foreach each run it against the
@@ -99,6 +102,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                 }
                 foreach (var sitecoreProject in projects)
                 {
+                    if (_stopSignaled) break;
                     if (!string.IsNullOrEmpty(sitecoreProject.ProjectCreationId))
                     {
                         var languageMapping = db.GetProjectDetailsList(sitecoreProject.ID);
@@ -111,21 +115,21 @@ namespace DALDAVEL.DALDAVELScheduledJob
                         // An empty string from a failed fetch deserializes to null, which the null
                         // check below turns into a skip of the downloads.
                         Models.ProjectDetails projectDetails = JsonConvert.DeserializeObject<Models.ProjectDetails>(projectResult);
+                        bool completed = accessTokenRequest.Status && projectDetails?.LanguagePairDetails != null && languageMapping != null;
                         if (projectDetails?.LanguagePairDetails != null && languageMapping != null)
                         {
                             //Download files
                             foreach (var targetlanguage in projectDetails.LanguagePairDetails)
                             {
-                                // A failed token request skips downloading, but the project is
-                                // still marked completed below.
+                                // A failed token request skips downloading, and the project stays
+                                // open.
                                 if (accessTokenRequest.Status)
                                 {
                                     foreach (var fileArray in targetlanguage.Files)
                                     {
-                                        // The return value is ignored; if the download failed, an
-                                        // earlier file with the same id or a missing file is read
-                                        // instead.
-                                        DownloadFile(projectDetails.Id.ToString(), fileArray.Id, accessTokenRequest.Message);
+                                        // A failed download leaves the project open, and no earlier
+                                        // file with the same id is read instead.
+                                        if (string.IsNullOrEmpty(DownloadFile(projectDetails.Id.ToString(), fileArray.Id, accessTokenRequest.Message))) { completed = false; continue; }
                                         Dictionary<string, string> translatedArticleNodeValues = new Dictionary<string, string>();
                                         string pageId = string.Empty;
                                         XmlElement xmlgroup = null;
@@ -196,11 +200,10 @@ namespace DALDAVEL.DALDAVELScheduledJob
                                             var targetLanguageCode = GetMappedLanguage(fileArray.TargetLanguage.CultureCode)?.FirstOrDefault();
                                             // Only the first mapped CMS language is written, even
                                             // when the code maps to several.
-                                            if (targetLanguageCode?.Trim().Length > 0)
+                                            if (root != null && targetLanguageCode?.Trim().Length > 0)
                                             {
-                                                // Runs even when no page matched and the dictionary
-                                                // is empty, so a page id that is not an int throws
-                                                // here.
+                                                // Runs only for a page that matched, whose id is then
+                                                // an int.
                                                 TranslateAndSavePage(Convert.ToInt32(pageId), projectDetails.SourceLangauge.CultureCode, targetLanguageCode, translatedArticleNodeValues);
                                             }
                                         }
@@ -208,6 +211,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                                 }
                             }
                         }
+                        if (!completed) { openProjects.Add(sitecoreProject.ProjectName); continue; }
                         //Update the status of the successfully published projects
                         db.UpdateProjectStatus(4, sitecoreProject.ProjectCreationId);
                         // Runs after the local status update, so a failure here still leaves the
@@ -215,14 +219,13 @@ namespace DALDAVEL.DALDAVELScheduledJob
                         _daldavelApiHelper.UpdateStatusMarkAsCompleteCallService("/projects", sitecoreProject.ProjectCreationId);
                     }
                 }
-                // Checked only after all projects, so a stop request never interrupts processing
-                // midway.
+                // The loop breaks on a stop request before its next project.
                 if (_stopSignaled)
                 {
                     result = "Stop of job was called";
                     return result;
                 }
-                result = "All projects fetched successfully";
+                result = openProjects.Count == 0 ? "All projects fetched successfully" : "These projects stay open for the next run: " + string.Join(", ", openProjects);
 
             }
             catch (Exception ex)
@@ -235,15 +238,15 @@ namespace DALDAVEL.DALDAVELScheduledJob
         }
 
         /// <summary>
-        /// Empty values and keys listed as not to translate are dropped. A duplicate element name
-        /// throws from Dictionary.Add, which ends the whole run.
+        /// Empty values and keys listed as not to translate are dropped. A later element with the
+        /// same name replaces the earlier value.
         /// </summary>
         private static void PrepareTranslationDictionary(Dictionary<string, string> translatedArticleNodeValues, object caNode)
         {
             XmlElement xmlNode = (XmlElement)caNode;
             string nodeValue = FormatText(xmlNode);
             if (!string.IsNullOrEmpty(nodeValue))
-                translatedArticleNodeValues.Add(xmlNode.Name, nodeValue);
+                translatedArticleNodeValues[xmlNode.Name] = nodeValue;
         }
         private static string FormatText(XmlElement node)
         {
@@ -422,9 +425,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                                             break;
 
                                         default:
-                                            // Every period is stripped from other property types,
-                                            // e.g. "1.5" becomes "15".
-                                            localLanguageBranch.Property[property.Key].Value = property.Value.Contains(".") ? property.Value.Replace(".", "") : property.Value;
+                                            localLanguageBranch.Property[property.Key].Value = property.Value;
                                             break;
                                     }
                                 }
@@ -438,6 +439,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                     catch (Exception ex)
                     {
                         _logger.Error("DALDAVELTranslator", ex.Message, ex.StackTrace);
+                        throw;
                     }
                 }
 
@@ -452,9 +454,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                 }
                 if (translatedArticleNodeValues?.Count > 0)
                 {
-                    // Detects blocks by the grandparent of the runtime type, which assumes a fixed
-                    // depth of inheritance below BlockData.
-                    if (_contentRepository.Get<IContent>(contentLink).GetOriginalType().BaseType.BaseType.Name == typeof(BlockData).Name)
+                    if (contentInstance is BlockData)
                     {
 
                         // Loads the existing target-language version and clones it, since loaded
@@ -485,7 +485,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                                                 localizedContent.Property[property.Key].Value = stringlist;
                                                 break;
                                             default:
-                                                localizedContent.Property[property.Key].Value = property.Value.Contains(".") ? property.Value.Replace(".", "") : property.Value;
+                                                localizedContent.Property[property.Key].Value = property.Value;
                                                 break;
                                         }
                                     }
@@ -525,7 +525,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                                                 localizedContent.Property[property.Key].Value = stringlist;
                                                 break;
                                             default:
-                                                localizedContent.Property[property.Key].Value = property.Value.Contains(".") ? property.Value.Replace(".", "") : property.Value;
+                                                localizedContent.Property[property.Key].Value = property.Value;
                                                 break;
                                         }
                                     }
@@ -536,6 +536,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                         catch (Exception ex)
                         {
                             _logger.Error("DALDAVELTranslator" + " save action publish st:"+ex.Message);
+                            throw;
                         }
                     }
                 }
@@ -550,9 +551,12 @@ namespace DALDAVEL.DALDAVELScheduledJob
         /// <returns></returns>
         private async Task<string> FetchProjects(string url, string token = "")
         {
-            // Uses its own repository and context, separate from the job's shared field.
-            var db = new DALDAVELRepository(new DALDAVEL_DbContext());
+            // Uses its own repository and context, separate from the job's shared field; the
+            // context is disposed once the configuration is read.
+            var dbContext = new DALDAVEL_DbContext();
+            var db = new DALDAVELRepository(dbContext);
             var configurations = db.GetConfigurations().FirstOrDefault();
+            dbContext.Dispose();
             if (configurations != null)
             {
                 baseURL = configurations.BaseUrl;
