@@ -3,6 +3,7 @@ using EPiServer.Logging;
 using EPiServer.ServiceLocation;
 using Newtonsoft.Json;
 using DALDAVEL.API;
+using DALDAVEL.Constants;
 using DALDAVEL.Entity;
 using DALDAVEL.HelperRepository;
 using DALDAVEL.Models;
@@ -214,9 +215,9 @@ namespace DALDAVEL.Controllers
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message + ex.InnerException?.Message + ex.StackTrace);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message + ex.InnerException?.Message + ex.StackTrace);
                 // Falls back to a generic text only when the exception message is empty.
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
                 return View(list);
             }
         }
@@ -364,9 +365,9 @@ namespace DALDAVEL.Controllers
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message + ex.InnerException?.Message + ex.StackTrace);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message + ex.InnerException?.Message + ex.StackTrace);
 
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
                 // Returns the posted model as is, so lists not yet filled when the error occurred
                 // may be null in the view.
                 return View("Index", _model);

@@ -54,7 +54,7 @@ namespace DALDAVEL.Controllers
                  if (!string.IsNullOrEmpty(errorMsg))
                 {
                     dynamic resultObject = JObject.Parse((errorMsg));
-                    ViewData["Error"] = "Configuration details are invalid !! " + resultObject.Message;
+                    ViewData["Error"] = MessageConstants.WrongConfigurationDetails + resultObject.Message;
                     return View(result);
                 }
                else if (!string.IsNullOrEmpty(restResult))
@@ -87,8 +87,8 @@ namespace DALDAVEL.Controllers
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
                 return View(result);
             }
         }
@@ -105,7 +105,7 @@ namespace DALDAVEL.Controllers
                     if (!string.IsNullOrEmpty(errorMsg))
                     {
                         dynamic resultObject = JObject.Parse((errorMsg));
-                        ViewData["Error"] = "Configuration details are invalid !! " + resultObject.Message;
+                        ViewData["Error"] = MessageConstants.WrongConfigurationDetails + resultObject.Message;
                         return View("Index", _model);
                     }
                     else if (!string.IsNullOrEmpty(restResult))
@@ -198,8 +198,8 @@ namespace DALDAVEL.Controllers
                     if (!string.IsNullOrEmpty(errorMsg1))
                     {
                         dynamic resultObject = JObject.Parse((errorMsg1));
-                        ViewData["Error"] = "Configuration details are invalid !! " + resultObject.Message;
-                        return RedirectToAction("Index", new { errorMessage = "Something went wrong!!  " + resultObject.Message});
+                        ViewData["Error"] = MessageConstants.WrongConfigurationDetails + resultObject.Message;
+                        return RedirectToAction("Index", new { errorMessage = MessageConstants.CommonErrorMessage + resultObject.Message});
                         
                     }
                     // The upload response is a JSON list. Every FileId in it is kept so that all
@@ -221,8 +221,8 @@ namespace DALDAVEL.Controllers
                 if (!string.IsNullOrEmpty(errorMsg1))
                 {
                     dynamic resultObject = JObject.Parse((errorMsg1));
-                    ViewData["Error"] = "Configuration details are invalid !! " + resultObject.Message;
-                    return RedirectToAction("Index", new { errorMessage = "Configuration details are invalid !! " });
+                    ViewData["Error"] = MessageConstants.WrongConfigurationDetails + resultObject.Message;
+                    return RedirectToAction("Index", new { errorMessage = MessageConstants.WrongConfigurationDetails });
                 }
                 List<API.Models.MetaData> metaDataList = new List<API.Models.MetaData>();
 
@@ -248,8 +248,8 @@ namespace DALDAVEL.Controllers
                     var projectDetails = JsonConvert.DeserializeObject<Entity.DALDAVELProjectDetails>(res);
                     
                     db.SaveProjectDetails(projectDetails, _model);
-                    ViewData["Success"] = "Project Created Successfully!";
-                    return RedirectToAction("Index", new { message = "Project Created Successfully!" });
+                    ViewData["Success"] = MessageConstants.ProjectCreateMessage;
+                    return RedirectToAction("Index", new { message = MessageConstants.ProjectCreateMessage });
                 }
                 else
                 {
@@ -260,8 +260,8 @@ namespace DALDAVEL.Controllers
 
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
                 return View("Index", _model);
             }
         }
@@ -331,8 +331,8 @@ namespace DALDAVEL.Controllers
 
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
                 return targets;
             }
         }
@@ -381,8 +381,8 @@ namespace DALDAVEL.Controllers
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
 
             }
 
@@ -439,7 +439,7 @@ namespace DALDAVEL.Controllers
 
             } catch(Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
             }
         }
 
@@ -481,7 +481,7 @@ namespace DALDAVEL.Controllers
             }
             catch(Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
             }
         }
         private IEnumerable<IContent> GetChildren(ContentReference CurrentPage)
@@ -497,8 +497,8 @@ namespace DALDAVEL.Controllers
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
                 children = null;
             }
             return children;
@@ -526,12 +526,12 @@ namespace DALDAVEL.Controllers
                 // The file is referenced by its full local path under the upload folder. That
                 // folder is the one CreateXMLFile wrote to.
                 string response = _daldavelApiHelper.PostXMLCallService("/files/" + jobOptionsId, fileUpload,out ErrorMsg).ToString();
-                _logger.Error("Something went wrong!!  " + response);
+                _logger.Error(MessageConstants.CommonErrorMessage + response);
                 if (!string.IsNullOrEmpty(ErrorMsg))
                 {
                     dynamic resultObject = JObject.Parse((ErrorMsg));
-                    _logger.Error("Something went wrong!!  " + ErrorMsg);
-                    ViewData["Error"] = "Something went wrong!!  " + resultObject.Message;
+                    _logger.Error(MessageConstants.CommonErrorMessage + ErrorMsg);
+                    ViewData["Error"] = MessageConstants.CommonErrorMessage + resultObject.Message;
                     return ErrorMsg;
                 }
 
@@ -540,8 +540,8 @@ namespace DALDAVEL.Controllers
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
                 return null;
             }
 
@@ -567,8 +567,8 @@ namespace DALDAVEL.Controllers
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
                 return null;
             }
 
@@ -625,8 +625,8 @@ namespace DALDAVEL.Controllers
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
                 return null;
             }
         }
@@ -689,8 +689,8 @@ namespace DALDAVEL.Controllers
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
                 return null;
             }
 
@@ -740,7 +740,7 @@ namespace DALDAVEL.Controllers
                     if (!string.IsNullOrEmpty(errorMsg))
                     {
                         dynamic resultObject = JObject.Parse((errorMsg));
-                        ViewData["Error"] = "Configuration details are invalid !! " + resultObject.Message;
+                        ViewData["Error"] = MessageConstants.WrongConfigurationDetails + resultObject.Message;
                      
                         // Returns the raw error JSON from the service, so the client receives an
                         // error string instead of a project object.
@@ -787,8 +787,8 @@ namespace DALDAVEL.Controllers
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
                 return null;
             }
         }

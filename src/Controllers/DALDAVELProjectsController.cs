@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Web.Mvc;
+using DALDAVEL.Constants;
 using DALDAVEL.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -69,7 +70,7 @@ namespace DALDAVEL.Controllers
                 if (!string.IsNullOrEmpty(reasonPhrase))
                 {
                     dynamic results = JObject.Parse(reasonPhrase);
-                    ViewData["Error"] = "Configuration details are invalid !! " + results.Message;
+                    ViewData["Error"] = MessageConstants.WrongConfigurationDetails + results.Message;
                     return View(projectsList);
                 }
 
@@ -126,8 +127,8 @@ namespace DALDAVEL.Controllers
             {
                 // Errors are logged and shown in the view, so the admin page still renders with an
                 // empty list.
-                _logger.Error("DALDAVELTranslator" + ex.Message);
-                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? "Something went wrong!!  Please Contact with your System Administrator" : ex.Message;
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
+                ViewData["Error"] = string.IsNullOrEmpty(ex.Message) ? MessageConstants.CommonErrorMessage + "Please Contact with your System Administrator" : ex.Message;
                 return View(projectsList);
             }
         }

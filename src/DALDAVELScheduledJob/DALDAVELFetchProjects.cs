@@ -32,7 +32,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
     /// Registers the job in the CMS scheduler; the display name is what editors see in the admin
     /// list.
     /// </summary>
-    [ScheduledPlugIn(DisplayName = "DALDAVELTranslatorJob")]
+    [ScheduledPlugIn(DisplayName = MessageConstants.DALDAVELTranslationJobName)]
     public class DALDAVELFetchProjects : ScheduledJobBase
     {
         /// <summary>
@@ -97,7 +97,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                 var projects = db.GetProjectDetails().Where(x => x.ProjectStatus == 0);
                 if (projects.Count() == 0)
                 {
-                    result = "No project is ready for translation";
+                    result = MessageConstants.NoProjectForTranslationMessage;
                     return result;
                 }
                 foreach (var sitecoreProject in projects)
@@ -225,13 +225,13 @@ namespace DALDAVEL.DALDAVELScheduledJob
                     result = "Stop of job was called";
                     return result;
                 }
-                result = openProjects.Count == 0 ? "All projects fetched successfully" : "These projects stay open for the next run: " + string.Join(", ", openProjects);
+                result = openProjects.Count == 0 ? MessageConstants.AllProjectFetchedMessage : "These projects stay open for the next run: " + string.Join(", ", openProjects);
 
             }
             catch (Exception ex)
             {
                 // The exception is not logged; only its message reaches the job result.
-                result = "There is some error while fetching Projects. " + ex.Message;
+                result = MessageConstants.ErrorProjectFetchMessage + " " + ex.Message;
             }
 
             return result;
@@ -438,7 +438,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                     }
                     catch (Exception ex)
                     {
-                        _logger.Error("DALDAVELTranslator", ex.Message, ex.StackTrace);
+                        _logger.Error(MessageConstants.TranslatorNameInLog, ex.Message, ex.StackTrace);
                         throw;
                     }
                 }
@@ -535,7 +535,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                         }
                         catch (Exception ex)
                         {
-                            _logger.Error("DALDAVELTranslator" + " save action publish st:"+ex.Message);
+                            _logger.Error(MessageConstants.TranslatorNameInLog + " save action publish st:"+ex.Message);
                             throw;
                         }
                     }
@@ -587,13 +587,13 @@ namespace DALDAVEL.DALDAVELScheduledJob
                     else
                     {
                         // Logs the content object's type name, not the response body.
-                        _logger.Error("DALDAVELTranslatorFailed to retrieve the API response" + response.Content?.ToString());
+                        _logger.Error(MessageConstants.TranslatorNameInLog + "Failed to retrieve the API response" + response.Content?.ToString());
                     }
                 }
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator :  " + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + " :  " + ex.Message);
                 // An exception yields an empty string, which the caller's null check then skips.
                 return string.Empty;
             }
@@ -630,7 +630,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator :  " + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + " :  " + ex.Message);
                 return string.Empty;
             }
 

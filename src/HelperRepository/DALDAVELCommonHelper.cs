@@ -2,6 +2,7 @@ using EPiServer;
 using EPiServer.Core;
 using EPiServer.Logging;
 using EPiServer.ServiceLocation;
+using DALDAVEL.Constants;
 using DALDAVEL.Entity;
 using DALDAVEL.DALDAVELContext;
 using System;
@@ -58,13 +59,13 @@ namespace DALDAVEL.HelperRepository
                 }
                 else
                 {
-                    _logger.Error("DALDAVELTranslator : NullReference Erorr");
+                    _logger.Error(MessageConstants.TranslatorNameInLog + " : NullReference Erorr");
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator :  " + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + " :  " + ex.Message);
                 return null;
             }
         }

@@ -1,4 +1,5 @@
 using EPiServer.Logging;
+using DALDAVEL.Constants;
 using DALDAVEL.Entity;
 using DALDAVEL.Models;
 using DALDAVEL.DALDAVELContext;
@@ -27,7 +28,7 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
                 return null;
             }
 
@@ -43,7 +44,7 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
                 return null;
             }
 
@@ -56,7 +57,7 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
                 return null;
             }
 
@@ -70,7 +71,7 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
                 return null;
             }
         }
@@ -117,7 +118,7 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
                 throw;
             }
         }
@@ -232,7 +233,7 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
                 throw;
             }
         }
@@ -244,7 +245,7 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
                 return null;
             }
         }
@@ -257,7 +258,7 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
                 return null;
             }
         }
@@ -270,7 +271,7 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
                 return null;
             }
         }
@@ -301,7 +302,7 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator" + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ex.Message);
             }
         }
     }

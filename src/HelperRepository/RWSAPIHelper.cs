@@ -2,6 +2,7 @@ using EPiServer.Logging;
 using Newtonsoft.Json;
 using RestSharp;
 using DALDAVEL.API.Models;
+using DALDAVEL.Constants;
 using DALDAVEL.Models;
 using DALDAVEL.DALDAVELContext;
 using System;
@@ -75,14 +76,14 @@ namespace DALDAVEL.HelperRepository
                 }
                 catch (Exception ex)
                 {
-                    _logger.Error("DALDAVELTranslator :  " + ex.Message);
+                    _logger.Error(MessageConstants.TranslatorNameInLog + " :  " + ex.Message);
                     ErrorMsg = JsonConvert.SerializeObject(new { Message = ex.Message });
                 }
             }
 
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator :  " + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + " :  " + ex.Message);
             }
             return result;
         }
@@ -110,7 +111,7 @@ namespace DALDAVEL.HelperRepository
                     contentResposeMsg = response.Result;
                     if (!contentResposeMsg.IsSuccessStatusCode)
                     {
-                        _logger.Error("DALDAVELTranslatorFailed to retrieve the API response");
+                        _logger.Error(MessageConstants.TranslatorNameInLog + "Failed to retrieve the API response");
                         return null;
                     }
                 }
@@ -119,7 +120,7 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator :  " + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + " :  " + ex.Message);
                 return null;
             }
             return responseValue;
@@ -151,14 +152,14 @@ namespace DALDAVEL.HelperRepository
                 }
                 else
                 {
-                    _logger.Error("Something went wrong!!   :  " + response.Content);
+                    _logger.Error(MessageConstants.CommonErrorMessage + " :  " + response.Content);
                     ErrorMsg = response.Content;
                     return ErrorMsg;
                 }
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator :  " + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + " :  " + ex.Message);
                 ErrorMsg = JsonConvert.SerializeObject(new { Message = ex.Message });
                 return ErrorMsg;
             }
@@ -187,13 +188,13 @@ namespace DALDAVEL.HelperRepository
                             contentResposeMsg = task.Result;
                         }
                         if (!contentResposeMsg.IsSuccessStatusCode)
-                            _logger.Error("DALDAVELTranslatorFailed to retrieve the API response" + contentResposeMsg.Content?.ToString());
+                            _logger.Error(MessageConstants.TranslatorNameInLog + "Failed to retrieve the API response" + contentResposeMsg.Content?.ToString());
                     }
                 }
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator Error message :  " + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + " Error message :  " + ex.Message);
                 contentResposeMsg = new HttpResponseMessage(HttpStatusCode.InternalServerError);
             }
             return contentResposeMsg;
@@ -214,12 +215,12 @@ namespace DALDAVEL.HelperRepository
                     var response = httpClient.DeleteAsync(new Uri(url)).Result;
                     output = response.IsSuccessStatusCode.ToString();
                     if (!response.IsSuccessStatusCode)
-                        _logger.Error("DALDAVELTranslatorFailed to retrieve the API response" + response.Content?.ToString());
+                        _logger.Error(MessageConstants.TranslatorNameInLog + "Failed to retrieve the API response" + response.Content?.ToString());
                 }
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator :  " + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + " :  " + ex.Message);
             }
             return output;
         }
@@ -266,7 +267,7 @@ namespace DALDAVEL.HelperRepository
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator:Error message :  " + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + ":Error message :  " + ex.Message);
             }
             // Reached with no configuration row or after an exception: Status false and Message
             // null.
@@ -320,12 +321,12 @@ namespace DALDAVEL.HelperRepository
                 else
                 {
                     resMessage = await contentResposeMsg.Content.ReadAsStringAsync();
-                    _logger.Error("DALDAVELTranslator :Error message :  " + resMessage);
+                    _logger.Error(MessageConstants.TranslatorNameInLog + " :Error message :  " + resMessage);
                 }
             }
             catch (Exception ex)
             {
-                _logger.Error("DALDAVELTranslator :Error message :  " + ex.Message);
+                _logger.Error(MessageConstants.TranslatorNameInLog + " :Error message :  " + ex.Message);
             }
         }
 
