@@ -94,7 +94,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
             {
                 // The query is deferred, so Count and the foreach each run it against the
                 // database.
-                var projects = db.GetProjectDetails().Where(x => x.ProjectStatus == 0);
+                var projects = db.GetProjectDetails().Where(x => x.ProjectStatus == (int)DALDAVELEnumConfig.ProjectStatusEnum.Preparing);
                 if (projects.Count() == 0)
                 {
                     result = MessageConstants.NoProjectForTranslationMessage;
@@ -213,7 +213,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
                         }
                         if (!completed) { openProjects.Add(sitecoreProject.ProjectName); continue; }
                         //Update the status of the successfully published projects
-                        db.UpdateProjectStatus(4, sitecoreProject.ProjectCreationId);
+                        db.UpdateProjectStatus((int)DALDAVELEnumConfig.ProjectStatusEnum.Completed, sitecoreProject.ProjectCreationId);
                         // Runs after the local status update, so a failure here still leaves the
                         // project at status 4 locally.
                         _daldavelApiHelper.UpdateStatusMarkAsCompleteCallService("/projects", sitecoreProject.ProjectCreationId);

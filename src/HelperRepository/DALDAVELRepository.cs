@@ -283,7 +283,7 @@ namespace DALDAVEL.HelperRepository
         {         
             try
             {
-                var projects = dbContext.DALDAVELProject.Where(x => x.ProjectCreationId == projid && x.ProjectStatus!=4).ToList();
+                var projects = dbContext.DALDAVELProject.Where(x => x.ProjectCreationId == projid && x.ProjectStatus != (int)DALDAVELEnumConfig.ProjectStatusEnum.Completed).ToList();
                 if (projects != null)
                 {
                     foreach (var project in projects)
