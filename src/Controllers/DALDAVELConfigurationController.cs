@@ -75,16 +75,16 @@ namespace DALDAVEL.Controllers
                     var resultObject = JsonConvert.DeserializeObject<RWSSDLLanguageMapping>(Languagevalue);
 
                     // Only languages enabled in the CMS admin are offered for mapping.
-                    var uniLanguages = ServiceLocator.Current.GetInstance<ILanguageBranchRepository>().ListEnabled(); // After Enabled in Admin
+                    var enabledLanguages = ServiceLocator.Current.GetInstance<ILanguageBranchRepository>().ListEnabled(); // After Enabled in Admin
 
 
                     // Map DALDAVEL Sdl list with Current Enabled  Languages
                     List<Language> mapDALDAVELLanguageList = new List<Language>();
                     List<string> EnabledEPILanguageList = new List<string>();
 
-                    if (uniLanguages != null)
+                    if (enabledLanguages != null)
                     {
-                        foreach (var item in uniLanguages)
+                        foreach (var item in enabledLanguages)
                         {
                             EnabledEPILanguageList.Add(item.LanguageID);
                             // Matches on the two-letter culture code, so "en-GB" and "en-US" both
@@ -231,7 +231,7 @@ namespace DALDAVEL.Controllers
             try
             {
                 // Null when nothing has been saved yet; decides between update and insert below.
-                var _respone = db.GetConfigurations().FirstOrDefault();
+                var existingConfiguration = db.GetConfigurations().FirstOrDefault();
                 List<DALDAVELTblPropertyDefinition> propList = db.GettblPropertiesDefinations();
                 if (propList != null)
                 {
@@ -250,13 +250,13 @@ namespace DALDAVEL.Controllers
                 {
                     var resultObject = JsonConvert.DeserializeObject<RWSSDLLanguageMapping>(Languagevalue);
 
-                    var uniLanguages = ServiceLocator.Current.GetInstance<ILanguageBranchRepository>().ListEnabled(); // After Enabled in Admin
+                    var enabledLanguages = ServiceLocator.Current.GetInstance<ILanguageBranchRepository>().ListEnabled(); // After Enabled in Admin
                     // Unlike the GET, a null deserialization or zero enabled languages leaves both
                     // language lists empty instead of throwing.
-                    if (resultObject != null && uniLanguages != null && uniLanguages.Count > 0)
+                    if (resultObject != null && enabledLanguages != null && enabledLanguages.Count > 0)
                     {
 
-                        foreach (var item in uniLanguages)
+                        foreach (var item in enabledLanguages)
                         {
                             EnabledEPILanguageList.Add(item.LanguageID);
                             var _match = resultObject.Languages.Where(x => x.LanguageCode == item.Culture.TwoLetterISOLanguageName).FirstOrDefault();
@@ -283,12 +283,12 @@ namespace DALDAVEL.Controllers
 
                 if (ModelState.IsValid)
                 {
-                    if (_respone != null)
+                    if (existingConfiguration != null)
                     {
 
                         // Keeps the existing row's ID so the update targets the single stored
                         // configuration.
-                        _model.ID = _respone.ID;
+                        _model.ID = existingConfiguration.ID;
                         db.UpdateConfigurations(_model, propList);
                         // Credentials are checked only after saving, so invalid ones are still
                         // stored and the failure is shown on the redirect.

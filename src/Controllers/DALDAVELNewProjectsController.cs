@@ -191,7 +191,7 @@ namespace DALDAVEL.Controllers
                     //Method to build the right pageblock object
                     String fileNametoUpload = CreateXMLFile(item.id, finalproperties);
 
-                    var outputPath = UploadFiletoServer(fileNametoUpload, _model.SelectedProjectOptionId, out errorMsg1);
+                    var uploadResponse = UploadFiletoServer(fileNametoUpload, _model.SelectedProjectOptionId, out errorMsg1);
 
                     // The first failed upload stops the whole post. Files already uploaded for
                     // earlier nodes are not rolled back here.
@@ -204,12 +204,12 @@ namespace DALDAVEL.Controllers
                     }
                     // The upload response is a JSON list. Every FileId in it is kept so that all
                     // files are attached to the one project.
-                    var listofFileId = JsonConvert.DeserializeObject<List<DALDAVELProjectUploadFileRoot>>(outputPath);
+                    var listofFileId = JsonConvert.DeserializeObject<List<DALDAVELProjectUploadFileRoot>>(uploadResponse);
 
-                    foreach (var item1 in listofFileId)
+                    foreach (var uploadedFile in listofFileId)
                     {
 
-                        savedfilesid.Add(item1.FileId);
+                        savedfilesid.Add(uploadedFile.FileId);
                     }
                 }
               
@@ -460,21 +460,21 @@ namespace DALDAVEL.Controllers
                     var block = childarea?.FilteredItems ?? Enumerable.Empty<ContentAreaItem>();
                     foreach (var child in block)
                     {
-                        var chilitem = _contentLoader.Get<IContent>(child.ContentLink);
+                        var childItem = _contentLoader.Get<IContent>(child.ContentLink);
 
                         nodes.Add(new TreeViewNode
                         {
                             id = child.ContentLink.ID,
                             parent = contentAreaItem.ContentLink.ID,
-                            text = chilitem.Name + "(B)"
+                            text = childItem.Name + "(B)"
                         });
-                        var innerProps = chilitem.GetType().GetProperties().Where(p => p.PropertyType == typeof(ContentArea));
+                        var innerProps = childItem.GetType().GetProperties().Where(p => p.PropertyType == typeof(ContentArea));
 
                         foreach (System.Reflection.PropertyInfo property in innerProps)
                         {
                             // Recurses with the nested item, so deeper blocks point to the block
                             // directly above them.
-                            AddChildBlockNodes(nodes, child, chilitem, property);
+                            AddChildBlockNodes(nodes, child, childItem, property);
                         }
                     }
                 }

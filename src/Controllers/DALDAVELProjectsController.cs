@@ -79,26 +79,26 @@ namespace DALDAVEL.Controllers
                 List<DALDAVELProjectDetailListModel> projectdetails = new List<DALDAVELProjectDetailListModel>();
                 if (jResult != null)
                 {
-                    foreach (DALDAVEL.Models.ProjectDetails jList in jResult)
+                    foreach (DALDAVEL.Models.ProjectDetails project in jResult)
                     {
-                        DALDAVELProjectDetailListModel objLstDtls = new DALDAVELProjectDetailListModel();
+                        DALDAVELProjectDetailListModel projectRow = new DALDAVELProjectDetailListModel();
                         // Missing dates fall back to the current time, so an empty date shows as
                         // now instead of failing.
-                        objLstDtls.ProjectCreationDate = jList.CreatedDate ?? DateTime.Now;
-                        objLstDtls.ProjectName = jList.Name;
-                        objLstDtls.ProjectDelivered = jList.DeliveredDate ?? DateTime.Now;
-                        objLstDtls.ProjectDueDate = jList.DueDate ?? DateTime.Now;
-                        objLstDtls.ProjectOption = jList.ProjectOptionName;
-                        objLstDtls.Status = jList.Status;
+                        projectRow.ProjectCreationDate = project.CreatedDate ?? DateTime.Now;
+                        projectRow.ProjectName = project.Name;
+                        projectRow.ProjectDelivered = project.DeliveredDate ?? DateTime.Now;
+                        projectRow.ProjectDueDate = project.DueDate ?? DateTime.Now;
+                        projectRow.ProjectOption = project.ProjectOptionName;
+                        projectRow.Status = project.Status;
 
                         // Target languages are joined into one comma-separated string, for example
                         // "de-DE,fr-FR".
-                        foreach (DALDAVEL.Models.LanguageInfo targetLanguage in jList.TargetLanguages)
+                        foreach (DALDAVEL.Models.LanguageInfo targetLanguage in project.TargetLanguages)
                         {
-                            objLstDtls.Language = !string.IsNullOrEmpty(objLstDtls.Language) ? string.Join(",", objLstDtls.Language, targetLanguage.CultureCode) : targetLanguage.CultureCode;
+                            projectRow.Language = !string.IsNullOrEmpty(projectRow.Language) ? string.Join(",", projectRow.Language, targetLanguage.CultureCode) : targetLanguage.CultureCode;
                         }
 
-                        projectdetails.Add(objLstDtls);
+                        projectdetails.Add(projectRow);
                     }
                 }
                 // An empty search string still goes to the filter branch, where Contains("") keeps

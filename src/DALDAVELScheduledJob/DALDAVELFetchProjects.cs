@@ -100,23 +100,23 @@ namespace DALDAVEL.DALDAVELScheduledJob
                     result = MessageConstants.NoProjectForTranslationMessage;
                     return result;
                 }
-                foreach (var sitecoreProject in projects)
+                foreach (var project in projects)
                 {
                     if (_stopSignaled) break;
-                    if (!string.IsNullOrEmpty(sitecoreProject.ProjectCreationId))
+                    if (!string.IsNullOrEmpty(project.ProjectCreationId))
                     {
-                        var languageMapping = db.GetProjectDetailsList(sitecoreProject.ID);
+                        var projectPages = db.GetProjectDetailsList(project.ID);
                         // One token is requested per project and reused for the fetch and every
                         // download of that project.
                         var accessTokenRequest = _daldavelApiHelper.GetAuthorizeToken();
                         // Blocks on the async call; FetchProjects uses ConfigureAwait(false), so
                         // the continuation does not need the caller's context.
-                        var projectResult = FetchProjects("/projects/" + sitecoreProject.ProjectCreationId, accessTokenRequest.Message).GetAwaiter().GetResult();
+                        var projectResult = FetchProjects("/projects/" + project.ProjectCreationId, accessTokenRequest.Message).GetAwaiter().GetResult();
                         // An empty string from a failed fetch deserializes to null, which the null
                         // check below turns into a skip of the downloads.
                         Models.ProjectDetails projectDetails = JsonConvert.DeserializeObject<Models.ProjectDetails>(projectResult);
-                        bool completed = accessTokenRequest.Status && projectDetails?.LanguagePairDetails != null && languageMapping != null;
-                        if (projectDetails?.LanguagePairDetails != null && languageMapping != null)
+                        bool completed = accessTokenRequest.Status && projectDetails?.LanguagePairDetails != null && projectPages != null;
+                        if (projectDetails?.LanguagePairDetails != null && projectPages != null)
                         {
                             //Download files
                             foreach (var targetlanguage in projectDetails.LanguagePairDetails)
@@ -125,15 +125,15 @@ namespace DALDAVEL.DALDAVELScheduledJob
                                 // open.
                                 if (accessTokenRequest.Status)
                                 {
-                                    foreach (var fileArray in targetlanguage.Files)
+                                    foreach (var file in targetlanguage.Files)
                                     {
                                         // A failed download leaves the project open, and no earlier
                                         // file with the same id is read instead.
-                                        if (string.IsNullOrEmpty(DownloadFile(projectDetails.Id.ToString(), fileArray.Id, accessTokenRequest.Message))) { completed = false; continue; }
+                                        if (string.IsNullOrEmpty(DownloadFile(projectDetails.Id.ToString(), file.Id, accessTokenRequest.Message))) { completed = false; continue; }
                                         Dictionary<string, string> translatedArticleNodeValues = new Dictionary<string, string>();
                                         string pageId = string.Empty;
                                         XmlElement xmlgroup = null;
-                                        XmlDocument xmldoc = ReadXMLfiledata(fileArray.Id);
+                                        XmlDocument xmldoc = ReadXMLfiledata(file.Id);
 
                                         if (xmldoc != null)
                                         {
@@ -160,13 +160,13 @@ namespace DALDAVEL.DALDAVELScheduledJob
                                             }
                                         }
 
-                                        if (fileArray.TargetLanguage != null && xmldoc != null)
+                                        if (file.TargetLanguage != null && xmldoc != null)
                                         {
                                             // Matches the file to a mapped page by comparing the
                                             // page id as text, e.g. TargetPages 42 matches
                                             // namespace "42".
-                                            Entity.DALDAVELProjectDetails root = languageMapping.Where(x => x.TargetPages.ToString() == pageId).FirstOrDefault();
-                                            if (root != null)
+                                            Entity.DALDAVELProjectDetails mappedPage = projectPages.Where(x => x.TargetPages.ToString() == pageId).FirstOrDefault();
+                                            if (mappedPage != null)
                                             {
                                                 foreach (XmlElement XmlNode in xmlgroup)
                                                 {
@@ -197,10 +197,10 @@ namespace DALDAVEL.DALDAVELScheduledJob
                                             }
                                             // A culture code with no mapping makes
                                             // GetMappedLanguage return null, and the file is skipped.
-                                            var targetLanguageCode = GetMappedLanguage(fileArray.TargetLanguage.CultureCode)?.FirstOrDefault();
+                                            var targetLanguageCode = GetMappedLanguage(file.TargetLanguage.CultureCode)?.FirstOrDefault();
                                             // Only the first mapped CMS language is written, even
                                             // when the code maps to several.
-                                            if (root != null && targetLanguageCode?.Trim().Length > 0)
+                                            if (mappedPage != null && targetLanguageCode?.Trim().Length > 0)
                                             {
                                                 // Runs only for a page that matched, whose id is then
                                                 // an int.
@@ -211,12 +211,12 @@ namespace DALDAVEL.DALDAVELScheduledJob
                                 }
                             }
                         }
-                        if (!completed) { openProjects.Add(sitecoreProject.ProjectName); continue; }
+                        if (!completed) { openProjects.Add(project.ProjectName); continue; }
                         //Update the status of the successfully published projects
-                        db.UpdateProjectStatus((int)DALDAVELEnumConfig.ProjectStatusEnum.Completed, sitecoreProject.ProjectCreationId);
+                        db.UpdateProjectStatus((int)DALDAVELEnumConfig.ProjectStatusEnum.Completed, project.ProjectCreationId);
                         // Runs after the local status update, so a failure here still leaves the
                         // project at status 4 locally.
-                        _daldavelApiHelper.UpdateStatusMarkAsCompleteCallService("/projects", sitecoreProject.ProjectCreationId);
+                        _daldavelApiHelper.UpdateStatusMarkAsCompleteCallService("/projects", project.ProjectCreationId);
                     }
                 }
                 // The loop breaks on a stop request before its next project.
@@ -365,12 +365,12 @@ namespace DALDAVEL.DALDAVELScheduledJob
 
             //Get all the langauge branches for the current page
 
-            var langaugeBranches = _contentRepository.GetLanguageBranches<IContent>(contentLink).ToList();
+            var languageBranches = _contentRepository.GetLanguageBranches<IContent>(contentLink).ToList();
             // Loads the page in the source language to copy default property values and its name
             // into a new branch.
             var sourceContent = _contentRepository.Get<IContent>(contentLink, sourceCultureInfo);
 
-            var localLanguageBranch = langaugeBranches.FirstOrDefault(c => c.LanguageBranch().Equals(targetCulture.Name, StringComparison.OrdinalIgnoreCase));
+            var localLanguageBranch = languageBranches.FirstOrDefault(c => c.LanguageBranch().Equals(targetCulture.Name, StringComparison.OrdinalIgnoreCase));
             if (localLanguageBranch == null)
             {
                 //Create new content

@@ -39,8 +39,8 @@ namespace DALDAVEL.HelperRepository
 
                 // A null result from the repository makes the foreach throw, which the catch turns
                 // into a null return.
-                var isTranslatableProperties = db.GetConfigurationDetails();
-                foreach (var val in isTranslatableProperties)
+                var configuredProperties = db.GetConfigurationDetails();
+                foreach (var val in configuredProperties)
                 {
                     propertydata property = new propertydata
                     {

@@ -94,7 +94,7 @@ namespace DALDAVEL.HelperRepository
         /// </summary>
         public string PostCallService(string url, string content)
         {
-            HttpResponseMessage contentResposeMsg = new HttpResponseMessage();
+            HttpResponseMessage contentResponseMsg = new HttpResponseMessage();
             string responseValue = string.Empty;
             try
             {
@@ -108,8 +108,8 @@ namespace DALDAVEL.HelperRepository
                     var response = httpClient.PostAsync(url, stringContent);
                     response.Wait();
                     responseValue = response.Result.Content.ReadAsStringAsync().Result;
-                    contentResposeMsg = response.Result;
-                    if (!contentResposeMsg.IsSuccessStatusCode)
+                    contentResponseMsg = response.Result;
+                    if (!contentResponseMsg.IsSuccessStatusCode)
                     {
                         _logger.Error(MessageConstants.TranslatorNameInLog + "Failed to retrieve the API response");
                         return null;
@@ -171,7 +171,7 @@ namespace DALDAVEL.HelperRepository
         {
             if (string.IsNullOrEmpty(baseURL)) baseURL = db.GetConfigurations()?.FirstOrDefault()?.BaseUrl;
             url = $"{baseURL}{url}";
-            var contentResposeMsg = new HttpResponseMessage();
+            var contentResponseMsg = new HttpResponseMessage();
 
             try
             {
@@ -185,19 +185,19 @@ namespace DALDAVEL.HelperRepository
 
                         if (task != null)
                         {
-                            contentResposeMsg = task.Result;
+                            contentResponseMsg = task.Result;
                         }
-                        if (!contentResposeMsg.IsSuccessStatusCode)
-                            _logger.Error(MessageConstants.TranslatorNameInLog + "Failed to retrieve the API response" + contentResposeMsg.Content?.ToString());
+                        if (!contentResponseMsg.IsSuccessStatusCode)
+                            _logger.Error(MessageConstants.TranslatorNameInLog + "Failed to retrieve the API response" + contentResponseMsg.Content?.ToString());
                     }
                 }
             }
             catch (Exception ex)
             {
                 _logger.Error(MessageConstants.TranslatorNameInLog + " Error message :  " + ex.Message);
-                contentResposeMsg = new HttpResponseMessage(HttpStatusCode.InternalServerError);
+                contentResponseMsg = new HttpResponseMessage(HttpStatusCode.InternalServerError);
             }
-            return contentResposeMsg;
+            return contentResponseMsg;
         }
         /// <summary>
         /// Returns "True" or "False" as text from the status; null if the request throws.
@@ -230,7 +230,7 @@ namespace DALDAVEL.HelperRepository
         /// </summary>
         public DALDAVELStatusMessage GetAuthorizeToken()
         {
-            DALDAVELStatusMessage daldaVelStatus = new DALDAVELStatusMessage();
+            DALDAVELStatusMessage statusMessage = new DALDAVELStatusMessage();
             try
             {
                 DALDAVEL_DbContext dbContext = new DALDAVEL_DbContext();
@@ -247,7 +247,7 @@ namespace DALDAVEL.HelperRepository
                     IRestResponse response = client.Execute(request);
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
-                        return daldaVelStatus = new DALDAVELStatusMessage
+                        return statusMessage = new DALDAVELStatusMessage
                         {
                             Message = JsonConvert.DeserializeObject<GetTokenResponse>(response.Content).access_token,
                             Status = true
@@ -257,7 +257,7 @@ namespace DALDAVEL.HelperRepository
                     {
                         // A non-OK reply is read as an error body; a body of another shape throws
                         // and ends in the catch.
-                        return daldaVelStatus = new DALDAVELStatusMessage
+                        return statusMessage = new DALDAVELStatusMessage
                         {
                             Message = JsonConvert.DeserializeObject<StatusMessage>(response.Content).error_description,
                             Status = false
@@ -271,7 +271,7 @@ namespace DALDAVEL.HelperRepository
             }
             // Reached with no configuration row or after an exception: Status false and Message
             // null.
-            return daldaVelStatus;
+            return statusMessage;
         }
 
         private void AddHeader(Entity.DALDAVELConfigurations dbconfigs, RestRequest request)
@@ -290,7 +290,7 @@ namespace DALDAVEL.HelperRepository
         /// </summary>
         public async void UpdateStatusMarkAsCompleteCallService(string url, string projectId)
         {
-            HttpResponseMessage contentResposeMsg = new HttpResponseMessage();
+            HttpResponseMessage contentResponseMsg = new HttpResponseMessage();
             string resMessage = string.Empty;
             try
             {
@@ -310,17 +310,17 @@ namespace DALDAVEL.HelperRepository
                     {
                         request.Headers.TryAddWithoutValidation("Accept", "application/json");
                         request.Headers.TryAddWithoutValidation("Authorization", "Bearer " + GetAuthorizeToken().Message);
-                        contentResposeMsg = await httpClient.SendAsync(request);
+                        contentResponseMsg = await httpClient.SendAsync(request);
                     }
 
                 }
-                if (contentResposeMsg.IsSuccessStatusCode)
+                if (contentResponseMsg.IsSuccessStatusCode)
                 {
-                    resMessage = await contentResposeMsg.Content.ReadAsStringAsync();
+                    resMessage = await contentResponseMsg.Content.ReadAsStringAsync();
                 }
                 else
                 {
-                    resMessage = await contentResposeMsg.Content.ReadAsStringAsync();
+                    resMessage = await contentResponseMsg.Content.ReadAsStringAsync();
                     _logger.Error(MessageConstants.TranslatorNameInLog + " :Error message :  " + resMessage);
                 }
             }
