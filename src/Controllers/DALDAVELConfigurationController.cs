@@ -103,7 +103,7 @@ namespace DALDAVEL.Controllers
                                 // built from its own ID and name, so it can still be mapped.
                                 var variants = new List<Variant>() { new Variant() { VariantCode = item.LanguageID, VariantName = item.Name } };
                                 Language modelLng = new Language
-                                { EpiEnabledLanguageCode = item.LanguageID.ToString(), LanguageCode = item.Culture.TwoLetterISOLanguageName, Name = item.Name, Variants = variants };
+                                { EpiEnabledLanguageCode = item.LanguageID, LanguageCode = item.Culture.TwoLetterISOLanguageName, Name = item.Name, Variants = variants };
                                 mapDALDAVELLanguageList.Add(modelLng);
                             }
                         }
@@ -180,7 +180,7 @@ namespace DALDAVEL.Controllers
                                 // Preselects the saved service code for each enabled site
                                 // language, or null when that language has no saved mapping.
                                 unselectedItm.SelectedLanguageCode = languageMapData
-                            .Where(c => c.EpiLanguageCode == unselectedItm.EpiEnabledLanguageCode.ToString()).Select(x => x.DALDAVELLanguageCode).FirstOrDefault();
+                            .Where(c => c.EpiLanguageCode == unselectedItm.EpiEnabledLanguageCode).Select(x => x.DALDAVELLanguageCode).FirstOrDefault();
 
 
 

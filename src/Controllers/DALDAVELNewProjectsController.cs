@@ -53,7 +53,7 @@ namespace DALDAVEL.Controllers
                 string restResult = _daldavelApiHelper.GetCallService("/projects/options", out errorMsg);
                  if (!string.IsNullOrEmpty(errorMsg))
                 {
-                    dynamic resultObject = JObject.Parse((errorMsg));
+                    dynamic resultObject = JObject.Parse(errorMsg);
                     ViewData["Error"] = MessageConstants.WrongConfigurationDetails + resultObject.Message;
                     return View(result);
                 }
@@ -104,7 +104,7 @@ namespace DALDAVEL.Controllers
                     string restResult = _daldavelApiHelper.GetCallService("/projects/options",out errorMsg);
                     if (!string.IsNullOrEmpty(errorMsg))
                     {
-                        dynamic resultObject = JObject.Parse((errorMsg));
+                        dynamic resultObject = JObject.Parse(errorMsg);
                         ViewData["Error"] = MessageConstants.WrongConfigurationDetails + resultObject.Message;
                         return View("Index", _model);
                     }
@@ -197,7 +197,7 @@ namespace DALDAVEL.Controllers
                     // earlier nodes are not rolled back here.
                     if (!string.IsNullOrEmpty(errorMsg1))
                     {
-                        dynamic resultObject = JObject.Parse((errorMsg1));
+                        dynamic resultObject = JObject.Parse(errorMsg1);
                         ViewData["Error"] = MessageConstants.WrongConfigurationDetails + resultObject.Message;
                         return RedirectToAction("Index", new { errorMessage = MessageConstants.CommonErrorMessage + resultObject.Message});
                         
@@ -220,7 +220,7 @@ namespace DALDAVEL.Controllers
                 var jobOptions = _daldavelApiHelper.GetCallService("/projects/options", out errorMsg1);
                 if (!string.IsNullOrEmpty(errorMsg1))
                 {
-                    dynamic resultObject = JObject.Parse((errorMsg1));
+                    dynamic resultObject = JObject.Parse(errorMsg1);
                     ViewData["Error"] = MessageConstants.WrongConfigurationDetails + resultObject.Message;
                     return RedirectToAction("Index", new { errorMessage = MessageConstants.WrongConfigurationDetails });
                 }
@@ -529,7 +529,7 @@ namespace DALDAVEL.Controllers
                 _logger.Error(MessageConstants.CommonErrorMessage + response);
                 if (!string.IsNullOrEmpty(ErrorMsg))
                 {
-                    dynamic resultObject = JObject.Parse((ErrorMsg));
+                    dynamic resultObject = JObject.Parse(ErrorMsg);
                     _logger.Error(MessageConstants.CommonErrorMessage + ErrorMsg);
                     ViewData["Error"] = MessageConstants.CommonErrorMessage + resultObject.Message;
                     return ErrorMsg;
@@ -583,7 +583,6 @@ namespace DALDAVEL.Controllers
             try
             {
                 List<API.Models.CreateFile> files = new List<API.Models.CreateFile>();
-                List<API.Models.Metadata> metaData = new List<API.Models.Metadata>();
 
                 foreach (var id in savedfilesid)
                 {
@@ -603,7 +602,7 @@ namespace DALDAVEL.Controllers
                     Name = _model.ProjectName,
                     Description = _model.ProjectDescription,
                     DueDate = _model.DueDate,
-                    ProjectOptionsId = _model.SelectedProjectOptionId.ToString(),
+                    ProjectOptionsId = _model.SelectedProjectOptionId,
 
                     SrcLang = _model.SelectedSourceLanguageId,
                     Files = files,
@@ -617,9 +616,7 @@ namespace DALDAVEL.Controllers
                 JSONresult = javaScriptSerializer.Serialize(createProject);
 
 
-                var newProject = _daldavelApiHelper.PostCallService("/projects", JSONresult);
-
-                return newProject;
+                return _daldavelApiHelper.PostCallService("/projects", JSONresult);
 
 
             }
@@ -647,7 +644,7 @@ namespace DALDAVEL.Controllers
                 // Example: item 42 gives "LOC_TRANSLATE_42_" followed by the local time in the
                 // form yyyy-MM-dd_HH_mm_ss, then ".xml". The resolution is one second, so two
                 // exports of the same id within one second get the same name.
-                var filename = System.IO.Path.Combine(string.Format("LOC_TRANSLATE_{0}_{1:yyyy-MM-dd_HH_mm_ss}.xml", pageblockID, DateTime.Now));
+                var filename = string.Format("LOC_TRANSLATE_{0}_{1:yyyy-MM-dd_HH_mm_ss}.xml", pageblockID, DateTime.Now);
 
 
                 using (XmlWriter writer = XmlWriter.Create(folderPath + filename))
@@ -739,7 +736,7 @@ namespace DALDAVEL.Controllers
                    
                     if (!string.IsNullOrEmpty(errorMsg))
                     {
-                        dynamic resultObject = JObject.Parse((errorMsg));
+                        dynamic resultObject = JObject.Parse(errorMsg);
                         ViewData["Error"] = MessageConstants.WrongConfigurationDetails + resultObject.Message;
                      
                         // Returns the raw error JSON from the service, so the client receives an

@@ -99,8 +99,7 @@ namespace DALDAVEL.Core
 					}
 				});
 				
-			var children = rootChildrens;
-			menuItems.AddRange(children);
+			menuItems.AddRange(rootChildrens);
 
             return menuItems;
         }

@@ -92,8 +92,8 @@ namespace DALDAVEL.DALDAVELScheduledJob
             var openProjects = new List<string>();
             try
             {
-                // The query is deferred, so Count and the foreach each run it against the
-                // database.
+                // The table is read once; the filter is deferred, so Count and the foreach each run
+                // it over that list.
                 var projects = db.GetProjectDetails().Where(x => x.ProjectStatus == (int)DALDAVELEnumConfig.ProjectStatusEnum.Preparing);
                 if (projects.Count() == 0)
                 {
@@ -241,9 +241,8 @@ namespace DALDAVEL.DALDAVELScheduledJob
         /// Empty values and keys listed as not to translate are dropped. A later element with the
         /// same name replaces the earlier value.
         /// </summary>
-        private static void PrepareTranslationDictionary(Dictionary<string, string> translatedArticleNodeValues, object caNode)
+        private static void PrepareTranslationDictionary(Dictionary<string, string> translatedArticleNodeValues, XmlElement xmlNode)
         {
-            XmlElement xmlNode = (XmlElement)caNode;
             string nodeValue = FormatText(xmlNode);
             if (!string.IsNullOrEmpty(nodeValue))
                 translatedArticleNodeValues[xmlNode.Name] = nodeValue;
@@ -287,13 +286,11 @@ namespace DALDAVEL.DALDAVELScheduledJob
                     if (episerverLanguageCode.Contains(','))
                     {
                         // Entries are not trimmed, so "sv, da" yields " da" as the second code.
-                        string[] langauegStringArray = episerverLanguageCode.Split(',');
-                        return langauegStringArray;
+                        return episerverLanguageCode.Split(',');
                     }
                     else
                     {
-                        var langaeg_string = new string[] { episerverLanguageCode };
-                        return langaeg_string;
+                        return new string[] { episerverLanguageCode };
                     }
 
                 }
@@ -459,7 +456,7 @@ namespace DALDAVEL.DALDAVELScheduledJob
 
                         // Loads the existing target-language version and clones it, since loaded
                         // content is read-only.
-                        BlockData localizedContent = (_contentRepository.Get<IContent>(contentLink, targetCulture)) as BlockData;
+                        BlockData localizedContent = _contentRepository.Get<IContent>(contentLink, targetCulture) as BlockData;
                         localizedContent = localizedContent.CreateWritableClone();
                         if (localizedContent != null)
                         {

@@ -34,7 +34,7 @@ namespace DALDAVEL.HelperRepository
                 var contentLink = new ContentReference(ID);
                 // Get throws if the content does not exist, so a missing ID lands in the catch and
                 // returns null.
-                var allProperties = ((IContentData)_contentLoader.Get<EPiServer.Core.IContent>(contentLink)).Property.ToList();
+                var allProperties = _contentLoader.Get<EPiServer.Core.IContent>(contentLink).Property.ToList();
                 List<propertydata> configurationproperties = new List<propertydata>();
 
                 // A null result from the repository makes the foreach throw, which the catch turns

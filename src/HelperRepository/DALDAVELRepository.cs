@@ -135,7 +135,6 @@ namespace DALDAVEL.HelperRepository
                 _model.TargetLanguageCode = _model.SelectedLanguagesID;
                 _model.ProjectCreationResult = model.Result;
                 _model.ProjectCreationId = model.ProjectId;
-                _model.DueDate = _model.DueDate;
                 _model.ProjectCreationExpectExtendedPreparationTime = model.ExpectExtendedPreparationTime;
                 _model.ProjectCreationIsUsersFirstProject = model.IsUsersFirstProject;
                 dbContext.Entry(_model).State = EntityState.Added;
@@ -290,7 +289,6 @@ namespace DALDAVEL.HelperRepository
                     {
                         // The selected fields are filled from stored codes so validation on save
                         // passes; only ProjectStatus is marked modified.
-                        project.SelectedProjectOptionId = project.SelectedProjectOptionId;
                         project.ProjectStatus = projectstatus;
                         project.SelectedSourceLanguageId = project.SourceLanguageCode;
                         project.SelectedLanguagesID = project.TargetLanguageCode;

@@ -247,7 +247,7 @@ namespace DALDAVEL.HelperRepository
                     IRestResponse response = client.Execute(request);
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
-                        return statusMessage = new DALDAVELStatusMessage
+                        return new DALDAVELStatusMessage
                         {
                             Message = JsonConvert.DeserializeObject<GetTokenResponse>(response.Content).access_token,
                             Status = true
@@ -257,7 +257,7 @@ namespace DALDAVEL.HelperRepository
                     {
                         // A non-OK reply is read as an error body; a body of another shape throws
                         // and ends in the catch.
-                        return statusMessage = new DALDAVELStatusMessage
+                        return new DALDAVELStatusMessage
                         {
                             Message = JsonConvert.DeserializeObject<StatusMessage>(response.Content).error_description,
                             Status = false
