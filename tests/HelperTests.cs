@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The add-on's public helpers (J9) where their callers use them.</summary>
+    /// <summary>The add-on's public helpers where their callers use them.</summary>
     public class HelperTests
     {
         public HelperTests() { TestSite.Reset(); }

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The translation job (J8), run as the scheduler runs it, on projects made by the Create Project page.</summary>
+    /// <summary>The translation job, run as the scheduler runs it, on projects made by the Create Project page.</summary>
     public class JobTests
     {
         public JobTests() { TestSite.Reset(); }

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The admin menu and pages (J1 to J7), through the controllers as the site creates and binds them.</summary>
+    /// <summary>The admin menu and pages, through the controllers as the site creates and binds them.</summary>
     public class PageTests
     {
         public PageTests() { TestSite.Reset(); }
